@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using GameLogic;
+
+public class UI_Args_Hour : UI_Args_InputField {
+    // Use this for initialization
+    void Awake() {
+        this.uiInput.contentType = InputField.ContentType.IntegerNumber;
+    }
+
+    // Update is called once per frame
+    void Update() {
+        if(this.uiInput.text != string.Empty) {
+            int value = int.Parse(this.uiInput.text);
+            if(value > 23 || value < 0) {
+                this.uiInput.text = string.Empty;
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UI_GetPlayerMoney : MonoBehaviour
+{
+	public Text Money;
+
+	// Use this for initialization
+	void Start ()
+	{
+
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		// Refreshed every frame with one decimal place, so 12.36 shows as 12.4.
+		Money.text = GameWorld.Player.info.Money.value.ToString("F1");
+	}
+}
