@@ -31,6 +31,7 @@ public class AttributeGradeValue : AttributeValue {
   public const string NAME_FUNC_AddValueWithGradeLimit = "增加(级别限制)";
   public const string NAME_FUNC_AddGradeRange = "级别范围增加";
   public const string NAME_FUNC_AddGradeRangeBuf = "级别范围临时增加";
+  public new enum Method { OM_MODIFY_VALUE, OM_MODIFY_VALUE_TEMPORARY, OM_SET, OM_INCREASE_BY_PERCENT, OM_MODIFY_VALUE_BY_LEVEL, OM_MODIFY_VALUE_TEMPORARY_BY_LEVEL }
 
   private AttributeValueArray _coeff;
   private bool _lockValueMax = false;

@@ -37,6 +37,7 @@ public class AttributeLevel : AttributeObject
     public const string NAME_FUNC_AddLevelBuf = "等级临时增加";
     public const string NAME_FUNC_SetLevel = "等级置为";
     public const string NAME_FUNC_AddLevelExpRange = "经验范围增加";
+    public enum Method { OM_MODIFY_EXP, OM_MODIFY_LEVEL, OM_MODIFY_LEVEL_TEMPORARY, OM_SET_LEVEL, OM_MODIFY_EXP_RANGE }
 
     
 
@@ -433,7 +434,7 @@ public class AttributeLevel : AttributeObject
         return true;
     }
 
-    public bool addDynamicLevel(int add, FunctionEntry buf)
+    public bool addDynamicLevel(int add, FunctionEntry buf = null)
     {
         // With a buf, an entry that carries -add is recorded so the bonus can later be undone by
         // running it.

@@ -23,6 +23,7 @@ public class AttributeValue : AttributeObject
     public const string NAME_FUNC_SetValue = "置为";
     public const string NAME_FUNC_AddValueRatio = "按比增加";
     public const string NAME_FUNC_RandomSetValue = "随机置为";
+    public enum Method { OM_MODIFY_VALUE, OM_MODIFY_VALUE_TEMPORARY, OM_SET, OM_INCREASE_BY_PERCENT }
 
     public delegate void onValueChanged(double addValue);
     public event onValueChanged onValueChangedEvent;

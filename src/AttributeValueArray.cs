@@ -17,6 +17,7 @@ public class AttributeValueArray : AttributeObject
 	public const string NAME_FUNC_AddValueBuf = "临时增加值";
 	public const string NAME_FUNC_SetDesc = "设置描述";
 	public const string NAME_FUNC_SetValueDesc = "设置描述和值";
+	public enum Method { OM_SET_VALUSE, OM_SET_DESCS, OM_SET_DESCS_VALUE }
 
 	public static Dictionary<string, ConditionData> _condDict = new Dictionary<string, ConditionData>()
 	{

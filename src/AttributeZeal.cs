@@ -29,6 +29,7 @@ public class AttributeZeal : AttributeObject
     public const string NAME_FUNC_AddUpTimeRatio = "增加恢复速率";
     public const string NAME_FUNC_AddMaxGrade = "增加等级上限";
     public const string NAME_FUNC_AddValueRatio = "按比增加值";
+    public enum Method { OM_CHANGE_SPEED, OM_CHANGE_RESTORE, OM_MODIFY_MAX, OM_INCREASE_BY_PERCENT }
     #endregion
 
     /// <summary>

@@ -1751,6 +1751,7 @@ public class Character : Part, ICharacterUseable, ILogicObject, IGoodsPackOwner
 			actionClassId = actClassId;
 		}
 	}
+    public new enum type { E = 0x1, I = 0x2, N = 0x4, S = 0x8, F = 0x10, T = 0x20, P = 0x40, J = 0x80 }
     public class MBTI_Data 
     {
         public float IE;

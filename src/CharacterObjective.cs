@@ -85,7 +85,7 @@ public class CharacterObjective
             string timeDesc = string.Empty;
             // Looked up again by name, so the step must still be present in objectiveDict.
             var currentObjective = m_data.objectiveDict[m_currentObjective.name];   //取得目前目標
-            if (currentObjective.timeType == ObjectiveData.TimeType.TimerPoint)     //時間點類型
+            if (currentObjective.timeType == ObjectiveData.TimeType.TimePoint)     //時間點類型
             {
                 timeDesc += currentObjective.timePoint.ToString() + "前";       //顯示時間點 ex:15：00 前
             }
@@ -132,7 +132,7 @@ public class CharacterObjective
             string desc = string.Empty;
             var currentObjective = m_data.objectiveDict[m_currentObjective.name];   //取得目前目標
 
-            if (currentObjective.timeType == ObjectiveData.TimeType.TimerPoint)     //時間點類型
+            if (currentObjective.timeType == ObjectiveData.TimeType.TimePoint)     //時間點類型
             {
                 desc += "限定时间:" + currentObjective.timePoint.ToString() + "前" + "\n\n";    //顯示時間點 ex:15：00 前
             }
@@ -206,7 +206,7 @@ public class CharacterObjective
     /// </summary>
     public void onMinuteUpdate(int addMinute)
     {
-        if (m_currentObjective.timeType == ObjectiveData.TimeType.TimerPoint)   //時限為時間點
+        if (m_currentObjective.timeType == ObjectiveData.TimeType.TimePoint)   //時限為時間點
         {
             if (GameWorldManager.instance.onTime(m_currentObjective.timePoint, addMinute) == true)
             {

@@ -69,30 +69,30 @@ public class CharacterObjectiveController : ILogicObject
     {
         #region logic cond and func
         _condDict = new Dictionary<string, ConditionData>();
-        _condDict.Add(NAME_COND_HaveClass, new ConditionData(NAME_COND_HaveClass, ValueArgs.Type.Bool, new List<ArgsInputType>
+        _condDict.Add(NAME_COND_HaveClass, new ConditionData(NAME_COND_HaveClass, ValueArgs.Type.String, new List<ArgsInputType>
         {
             ArgsInputType.ObjectiveClass,
         }, (target, args) => { return (target as CharacterObjectiveController).m_objectiveClassDict.ContainsKey(args.str); }, "持有[0]类目标", false));
-        _condDict.Add(NAME_COND_NotHaveClass, new ConditionData(NAME_COND_NotHaveClass, ValueArgs.Type.Bool, new List<ArgsInputType>
+        _condDict.Add(NAME_COND_NotHaveClass, new ConditionData(NAME_COND_NotHaveClass, ValueArgs.Type.String, new List<ArgsInputType>
         {
             ArgsInputType.ObjectiveClass,
         }, (target, args) => { return !(target as CharacterObjectiveController).m_objectiveClassDict.ContainsKey(args.str); }, "未持有[0]类目标", false));
-        _condDict.Add(NAME_COND_Have, new ConditionData(NAME_COND_Have, ValueArgs.Type.Bool, new List<ArgsInputType>
+        _condDict.Add(NAME_COND_Have, new ConditionData(NAME_COND_Have, ValueArgs.Type.String, new List<ArgsInputType>
         {
             ArgsInputType.Objective,
         }, (target, args) => { return (target as CharacterObjectiveController).m_objectiveDict.ContainsKey(args.str); }, "持有目标[0]", false));
-        _condDict.Add(NAME_COND_NotHave, new ConditionData(NAME_COND_NotHave, ValueArgs.Type.Bool, new List<ArgsInputType>
+        _condDict.Add(NAME_COND_NotHave, new ConditionData(NAME_COND_NotHave, ValueArgs.Type.String, new List<ArgsInputType>
         {
             ArgsInputType.Objective,
         }, (target, args) => { return !(target as CharacterObjectiveController).m_objectiveDict.ContainsKey(args.str); }, "未持有目标[0]", false));
-        _condDict.Add(NAME_COND_Complete, new ConditionData(NAME_COND_Complete, ValueArgs.Type.Bool, new List<ArgsInputType>
+        _condDict.Add(NAME_COND_Complete, new ConditionData(NAME_COND_Complete, ValueArgs.Type.String, new List<ArgsInputType>
         {
             ArgsInputType.Objective,
         }, (target, args) => {
             Dictionary<string, int> dic = GameWorld.Player.flagData.objectiveFlag;
             return dic.ContainsKey(args.str) && dic[args.str] == 1;
         }, "目标[0]已完成", false));
-        _condDict.Add(NAME_COND_Lost, new ConditionData(NAME_COND_Lost, ValueArgs.Type.Bool, new List<ArgsInputType>
+        _condDict.Add(NAME_COND_Lost, new ConditionData(NAME_COND_Lost, ValueArgs.Type.String, new List<ArgsInputType>
         {
             ArgsInputType.Objective,
         }, (target, args) => {
@@ -102,8 +102,8 @@ public class CharacterObjectiveController : ILogicObject
 
 
         _funcDict = new Dictionary<string, FunctionData>();
-        _funcDict.Add(NAME_FUNC_Add, new FunctionData(NAME_FUNC_Add, ValueArgs.Type.Bool, new List<ArgsInputType> { ArgsInputType.Objective }, (target, args, count, buf) => { return (target as CharacterObjectiveController).addObjective(args.str); }, "增加目标[0]", false));
-        _funcDict.Add(NAME_FUNC_Remove, new FunctionData(NAME_FUNC_Remove, ValueArgs.Type.Bool, new List<ArgsInputType> { ArgsInputType.Objective }, (target, args, count, buf) => { return (target as CharacterObjectiveController).removeObjective(args.str); }, "移除目标[0]", false));
+        _funcDict.Add(NAME_FUNC_Add, new FunctionData(NAME_FUNC_Add, ValueArgs.Type.String, new List<ArgsInputType> { ArgsInputType.Objective }, (target, args, count, buf) => { return (target as CharacterObjectiveController).addObjective(args.str); }, "增加目标[0]", false));
+        _funcDict.Add(NAME_FUNC_Remove, new FunctionData(NAME_FUNC_Remove, ValueArgs.Type.String, new List<ArgsInputType> { ArgsInputType.Objective }, (target, args, count, buf) => { return (target as CharacterObjectiveController).removeObjective(args.str); }, "移除目标[0]", false));
 
         #endregion
 

@@ -871,7 +871,7 @@ public static class Func
     }
 
     /// <summary>随机打乱一个列表</summary>
-    public static List<T> RandomList<T>(List<T> list)
+    public static List<T> RandomList<T>(this List<T> list)
     {
         List<T> result = new List<T>();
         foreach (var item in list)
@@ -1190,7 +1190,7 @@ public static class Func
     #endregion
 
     #region 文件锚点操作
-    public static void xmlReadToNextElement(XmlReader xReader)
+    public static void xmlReadToNextElement(this XmlReader xReader)
     {
         do
         {

@@ -717,7 +717,7 @@ public class GameEventManager : ILogicObject
             }
             // Exactly one event is drawn at random from those sharing the top priority. The sort
             // is descending, so that group is a leading run that ends at the first lower priority.
-            m_triggerEvents.Enqueue(GameLogic.Func.Random(enqueueEds.ToArray()));
+            m_triggerEvents.Enqueue(Func.Random(enqueueEds.ToArray()));
 
             //比最高优先级低但必定触发的也入队
             for (; index < eds.Count; index++)
@@ -959,7 +959,7 @@ public class GameEventManager : ILogicObject
     public static Dictionary<string, GameLogic.ConditionData> _condDict = new Dictionary<string, ConditionData>()
     {
         {NAME_COND_Triggered, 
-        new ConditionData(NAME_COND_Triggered, ValueArgs.Type.Bool,
+        new ConditionData(NAME_COND_Triggered, ValueArgs.Type.String,
         new List<GameLogic.ArgsInputType>(){ GameLogic.ArgsInputType.Event, },
         delegate(ILogicObject target, GameLogic.ValueArgs args){
             // An event counts as triggered only after it has ended with a result, because counts
@@ -968,7 +968,7 @@ public class GameEventManager : ILogicObject
         },string.Empty,false)},
 
         {NAME_COND_NotTrigger, 
-        new ConditionData(NAME_COND_NotTrigger, ValueArgs.Type.Bool, 
+        new ConditionData(NAME_COND_NotTrigger, ValueArgs.Type.String, 
         new List<GameLogic.ArgsInputType>(){ GameLogic.ArgsInputType.Event, },
          delegate(ILogicObject target, GameLogic.ValueArgs args){
           return (target as GameEventManager).getTriggerCount(args.str) <= 0;
@@ -991,7 +991,7 @@ public class GameEventManager : ILogicObject
 
     public static Dictionary<string, GameLogic.FunctionData> _funcDict = new Dictionary<string, GameLogic.FunctionData>()
     {
-        {NAME_FUNC_Trigger, new GameLogic.FunctionData(NAME_FUNC_Trigger,GameLogic.ValueArgs.Type.Bool,
+        {NAME_FUNC_Trigger, new GameLogic.FunctionData(NAME_FUNC_Trigger,GameLogic.ValueArgs.Type.String,
         new List<GameLogic.ArgsInputType>(){ GameLogic.ArgsInputType.Event },
         delegate(ILogicObject target, GameLogic.ValueArgs args, int count, GameLogic.FunctionEntry buf)
         {
@@ -1000,7 +1000,7 @@ public class GameEventManager : ILogicObject
             return (target as GameEventManager).pushEvent(args.str);
         },string.Empty,false)},
 
-        {NAME_FUNC_ClearCount, new GameLogic.FunctionData(NAME_FUNC_ClearCount,GameLogic.ValueArgs.Type.Bool,
+        {NAME_FUNC_ClearCount, new GameLogic.FunctionData(NAME_FUNC_ClearCount,GameLogic.ValueArgs.Type.String,
         new List<GameLogic.ArgsInputType>(){ GameLogic.ArgsInputType.Event, },
         delegate(ILogicObject target, GameLogic.ValueArgs args, int count, GameLogic.FunctionEntry buf)
         {

@@ -52,7 +52,7 @@ public class GameEventUI_Frame : MonoBehaviour
     {
         m_audio = GetComponent<AudioPlayer>();
         // 注册关闭按钮回调
-        EventTriggerListener.Get(uiResult.uiBtnClose.gameObject).onClick += delegate(GameObject i_go) 
+        EventTriggerListener.Get(uiResult.uiBtnClose.gameObject).onClick += delegate() 
         {
             close();
         };
@@ -249,7 +249,7 @@ public class GameEventUI_Frame : MonoBehaviour
 
                     if (enabled)
                     {
-                        EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate(GameObject go)
+                        EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate()
                         {
                             _onOptionClicked(rs);
                         };
@@ -268,7 +268,7 @@ public class GameEventUI_Frame : MonoBehaviour
                         var opt = _createOption(rs, desc, enabled);
                         opt.transform.SetParent(uiOptionsGrid.transform, false);
 
-                        EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate(GameObject go)
+                        EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate()
                         {
                             _onOptionClicked(rs);
                         };
@@ -295,7 +295,7 @@ public class GameEventUI_Frame : MonoBehaviour
                             opt.transform.SetParent(uiOptionsGrid.transform, false);
 
                             // 注册结果点击回调
-                            EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate(GameObject go)
+                            EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate()
                             {
                                 _onOptionClicked(rs);
                             };
@@ -319,7 +319,7 @@ public class GameEventUI_Frame : MonoBehaviour
                         var opt = _createOption(rs, desc, enabled);
                         opt.transform.SetParent(uiOptionsGrid.transform, false);
 
-                        EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate(GameObject go)
+                        EventTriggerListener.Get(opt.uiBtn.gameObject).onClick += delegate()
                         {
                             _onOptionClicked(rs);
                         };

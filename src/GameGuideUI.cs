@@ -19,7 +19,7 @@ public class GameGuideUI : MonoBehaviour {
         uiBook.onTurnPageEvent += _onTurnPage;
         // Pages stay locked until the frame's move-in finishes and _onPlayEnd unlocks them.
         uiBook.pageLock = true;
-        uiGuideFrame.register( _onPlayEnd );
+        uiGuideFrame.register( _onPlayEnd, 1f, false );
     }
 
     // Update is called once per frame

@@ -88,7 +88,7 @@ public class GameItemFormulaViewFormulaOptionUI : MonoBehaviour {
             sub.transform.SetParent( uiSubItemGroup , false );
         }
 
-        if ( data.makeType == ItemMakeType.Make ) 
+        if ( data.makeType == ItemFormulaData.MakeType.Make ) 
         {
             uiResultTitle.text = ("产出物品");
             // For Make, several possible outputs show one "???" entry, and a single output shows

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameLogic;
-using GameTable;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -786,7 +786,7 @@ public class GameScene : MonoBehaviour, GameLogic.ILogicObject, IGoodsPackOwner
             {
                 // Only NONE and Storage store types receive their initial items on a new game. The
                 // other store types start empty.
-                if (goods.storeType == Goods.StoreType.NONE || goods.storeType == Goods.StoreType.Storage)
+                if (goods.storeType == Goods.StoreType.Null || goods.storeType == Goods.StoreType.Storage)
                 {
                     foreach (Goods.ItemInitData initData in goods.itemInitList)
                     {
@@ -1790,7 +1790,7 @@ public class GameScene : MonoBehaviour, GameLogic.ILogicObject, IGoodsPackOwner
                 (target as GameScene).removeAction(args.index, (int)args.valueList[0],args.valueList[1].ToString());
                 return true;
             },"物件([0])([1])移除行为[2]")},
-        {NAME_FUNC_AddGoodsFeature,new GameLogic.FunctionData(NAME_FUNC_AddGoodsFeature,GameLogic.ValueArgs.Type.BOOL,new List<GameLogic.ArgsInputType>(){GameLogic.ArgsInputType.GoodsClass,GameLogic.ArgsInputType.GoodsIndex,GameLogic.ArgsInputType.Feature,GameLogic.ArgsInputType.Int},
+        {NAME_FUNC_AddGoodsFeature,new GameLogic.FunctionData(NAME_FUNC_AddGoodsFeature,GameLogic.ValueArgs.Type.StringArray,new List<GameLogic.ArgsInputType>(){GameLogic.ArgsInputType.GoodsClass,GameLogic.ArgsInputType.GoodsIndex,GameLogic.ArgsInputType.Feature,GameLogic.ArgsInputType.Int},
             (target, args, count, buf) =>
             {
                 // The feature functions read all their arguments from strList as text. int.Parse
@@ -1798,7 +1798,7 @@ public class GameScene : MonoBehaviour, GameLogic.ILogicObject, IGoodsPackOwner
                 // result instead of always returning true.
                 return (target as GameScene).addFeature(int.Parse(args.strList[0]), int.Parse(args.strList[1]), args.strList[2], int.Parse(args.strList[3]));
             },"物件([0])([1])增加[3]级特性[2]")},
-        {NAME_FUNC_RemoveGoodsFeature,new GameLogic.FunctionData(NAME_FUNC_RemoveGoodsFeature,GameLogic.ValueArgs.Type.BOOL,new List<GameLogic.ArgsInputType>(){GameLogic.ArgsInputType.GoodsClass,GameLogic.ArgsInputType.GoodsIndex,GameLogic.ArgsInputType.Feature},
+        {NAME_FUNC_RemoveGoodsFeature,new GameLogic.FunctionData(NAME_FUNC_RemoveGoodsFeature,GameLogic.ValueArgs.Type.StringArray,new List<GameLogic.ArgsInputType>(){GameLogic.ArgsInputType.GoodsClass,GameLogic.ArgsInputType.GoodsIndex,GameLogic.ArgsInputType.Feature},
             (target, args, count, buf) =>
             {
                 return (target as GameScene).removeFeature(int.Parse(args.strList[0]),int.Parse(args.strList[1]),args.strList[2]);

@@ -1983,7 +1983,7 @@ public class GameSceneStage : StageManager.Stage
         string HaloAttrAdd = "额外修正效果";
         AttributeValueArray SatietyEffect = m_player.getAttribute("饱食效率系数") as AttributeValueArray;
 
-        switch (m_player.info.Hunger.grade)
+        switch ((HungerLevel)m_player.info.Hunger.grade)
         {
             case HungerLevel.VeryHungry:
                 State = "非常饥饿";
@@ -2084,7 +2084,7 @@ public class GameSceneStage : StageManager.Stage
         string HaloAttrAdd = "额外修正效果";
         AttributeValueArray hungerEffect = m_player.getAttribute("睡眠效率系数") as AttributeValueArray;
 
-        switch (m_player.info.Sleep.grade)
+        switch ((SleepLevel)m_player.info.Sleep.grade)
         {
             case SleepLevel.Happy:
                 State = "非常瞌睡";
@@ -2180,7 +2180,7 @@ public class GameSceneStage : StageManager.Stage
         string HaloAttrAdd = "额外修正效果";
         AttributeValueArray cleaningEffect = m_player.getAttribute("清洁效率系数") as AttributeValueArray;
 
-        switch (m_player.info.Clean.grade)
+        switch ((CleanLevel)m_player.info.Clean.grade)
         {
             case CleanLevel.VeryUnclean:  //非常肮脏
                 State = "非常肮脏";
@@ -2276,7 +2276,7 @@ public class GameSceneStage : StageManager.Stage
         string HaloAttrAdd = "额外修正效果";
         AttributeValueArray RecreationEffect = m_player.getAttribute("娱乐效率系数") as AttributeValueArray;
 
-        switch (m_player.info.Amusement.grade)
+        switch ((AmusementLevel)m_player.info.Amusement.grade)
         {
             case AmusementLevel.VeryBoring:  //非常无聊
                 State = "非常无聊";
@@ -2372,7 +2372,7 @@ public class GameSceneStage : StageManager.Stage
         string HaloAttrAdd = "额外修正效果";
         AttributeValueArray moodEffect = m_player.getAttribute("心情效率系数") as AttributeValueArray;
 
-        switch (m_player.info.Feeling.grade)
+        switch ((FeelingLevel)m_player.info.Feeling.grade)
         {
             case FeelingLevel.VeryFeeling:
                 State = "心情糟糕";
@@ -2468,7 +2468,7 @@ public class GameSceneStage : StageManager.Stage
         string HaloAttrAdd = "额外修正效果";
         AttributeValueArray HuiHuiEffect = m_player.getAttribute("嘿嘿效率系数") as AttributeValueArray;
 
-        switch (m_player.info.Sexuality.grade)
+        switch ((LibidoLevel)m_player.info.Sexuality.grade)
         {
             case LibidoLevel.VeryLibido:
                 State = "渴望嘿嘿";
@@ -2889,20 +2889,20 @@ public class GameSceneStage : StageManager.Stage
                         if (dist.ContainsKey(name))
                         {
                             GameLogic.ILogicObject o = dist[name];
-                            if (o is GameLogic.AttributeValueArray)
+                            if (o is AttributeValueArray)
                             {
                                 if (arr.Length == 3)
                                 {
-                                    (o as GameLogic.AttributeValueArray).setValue(int.Parse(arr[1]), int.Parse(arr[2]));
+                                    (o as AttributeValueArray).setValue(int.Parse(arr[1]), int.Parse(arr[2]));
                                 }
                             }
-                            else if (o is GameLogic.AttributeLevel)
+                            else if (o is AttributeLevel)
                             {
-                                (o as GameLogic.AttributeLevel).addExp(int.Parse(arr[1]));
+                                (o as AttributeLevel).addExp(int.Parse(arr[1]));
                             }
-                            else if (o is GameLogic.AttributeObject)
+                            else if (o is AttributeObject)
                             {
-                                (o as GameLogic.AttributeObject).value = double.Parse(arr[1]);
+                                (o as AttributeObject).value = double.Parse(arr[1]);
                             }
                         }
                     }
@@ -2937,7 +2937,7 @@ public class GameSceneStage : StageManager.Stage
     {
         gameUI.uiAge.text = m_player.info.Age.valueString + "岁";
 
-        switch (m_world.gameTime.season)
+        switch (1 << m_world.gameTime.season)
         {
             case (int)GameSeason.Spring: gameUI.uiSeason.text = MainGame.instance.language == MainGame.Language.English ? "Spr":"春"; break;
             case (int)GameSeason.Summer: gameUI.uiSeason.text = MainGame.instance.language == MainGame.Language.English ? "Sum":"夏"; break;

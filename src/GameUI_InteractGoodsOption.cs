@@ -155,7 +155,7 @@ public class GameUI_InteractGoodsOption : GameUI_InteractOption {
         m_haveMakeAct = GameWorld.Player.haveMakeAct(m_goods);
         // Trash and Nothing store types count as having no store, so the item tab and switch stay
         // unavailable for them.
-        m_haveStore = m_goods.storeType != Goods.StoreType.Nothing && m_goods.storeType != Goods.StoreType.Trash;
+        m_haveStore = m_goods.storeType != Goods.StoreType.Null && m_goods.storeType != Goods.StoreType.Trash;
 
         // Starts from the short closed pose so a reused panel doesn't keep the previous object's
         // animation state.

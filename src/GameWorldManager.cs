@@ -1227,10 +1227,10 @@ public class GameWorldManager : MonoBehaviour,ILogicObject
 
 		switch (gameTime.season)
 		{
-		case 0: return Func.IsSomeValueInMask((int)GameSeason.Spring, maskValue);
-		case 1: return Func.IsSomeValueInMask((int)GameSeason.Summer, maskValue);
-		case 2: return Func.IsSomeValueInMask((int)GameSeason.Autumn, maskValue);
-		case 3: return Func.IsSomeValueInMask((int)GameSeason.Winter, maskValue);
+		case 0: return Func.IsSomeValueInMask(maskValue, (int)GameSeason.Spring);
+		case 1: return Func.IsSomeValueInMask(maskValue, (int)GameSeason.Summer);
+		case 2: return Func.IsSomeValueInMask(maskValue, (int)GameSeason.Autumn);
+		case 3: return Func.IsSomeValueInMask(maskValue, (int)GameSeason.Winter);
 		}
 
 		return false;

@@ -784,7 +784,7 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
                 // A seat with a begin animation is reached at beginPos, and one without is reached
                 // at processPos directly. Positions are offsets from the object that owns the
                 // seat.
-                return ownPlace.beginAnim != CharacterAnimator.State.NULL ? (Vector3)ownPlace.beginPos + transform.position : (Vector3)ownPlace.processPos + transform.position;
+                return ownPlace.beginAnim != CharacterAnimator.State.Null ? (Vector3)ownPlace.beginPos + transform.position : (Vector3)ownPlace.processPos + transform.position;
             }
         }
 
@@ -798,7 +798,7 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
                     if (ownPlace.bookList.Contains(user) == false)
                         ownPlace.bookList.Add(user);
                     user.targetPlace = ownPlace;
-                    return ownPlace.beginAnim != CharacterAnimator.State.NULL ? (Vector3)ownPlace.beginPos + member.transform.position : (Vector3)ownPlace.processPos + member.transform.position;
+                    return ownPlace.beginAnim != CharacterAnimator.State.Null ? (Vector3)ownPlace.beginPos + member.transform.position : (Vector3)ownPlace.processPos + member.transform.position;
                 }
             }
         }
@@ -871,7 +871,7 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
         user.currentEnterGoods = this;
         prviousPlace.goods.setCharacterSortingLayer(user, prviousPlace.goods.useSitFront);
 
-        if (user.targetPlace.beginAnim == CharacterAnimator.State.NULL || skipAnim)
+        if (user.targetPlace.beginAnim == CharacterAnimator.State.Null || skipAnim)
         {
             this._onUserEnter(user);
         }
@@ -906,7 +906,7 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
             {
                 useFacingRight = userPlace.goods.useFacingRight;
             }
-            if (userPlace.endAnim == CharacterAnimator.State.NULL)
+            if (userPlace.endAnim == CharacterAnimator.State.Null)
             {
                 this._onUserLeave(user);
             }

@@ -427,7 +427,7 @@ public class MainGame : StageManager
 
         m_worldManager.onGameEnded();
 
-        m_gameLogData.gameDataState = isDead ? GameLogData.GameDataState.End_Dead : GameLogData.GameDataState.End_Survive;
+        m_gameLogData.gameDataState = isDead ? GameLogData.GameDataState.End_Dead : GameLogData.GameDataState.End;
 
         this.changeStage("GameStartupStage");
 

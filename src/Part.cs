@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System;
 using GameLogic;
-using Asset_Audio;
 
 public class Part : MonoBehaviour
 {

@@ -270,7 +270,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_SceneJurisdiction,
                 new ConditionData(
-                    NAME_COND_SceneJurisdiction, ValueArgs.Type.String,
+                    NAME_COND_SceneJurisdiction, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -290,7 +290,7 @@ public class Player : Character {
                     "任意行为中", true)},
             {NAME_COND_NotOnActionClass,
                 new ConditionData(
-                    NAME_COND_NotOnActionClass, ValueArgs.Type.String,
+                    NAME_COND_NotOnActionClass, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.ActionClass,
                     },
@@ -306,7 +306,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_ActionID,
                 new ConditionData(
-                    NAME_COND_ActionID, ValueArgs.Type.String,
+                    NAME_COND_ActionID, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Action,
                     },
@@ -317,7 +317,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_ActionClass,
                 new ConditionData(
-                    NAME_COND_ActionClass, ValueArgs.Type.String,
+                    NAME_COND_ActionClass, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.ActionClass,
                     },
@@ -339,7 +339,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_GoodsID,
                 new ConditionData(
-                    NAME_COND_GoodsID, ValueArgs.Type.String,
+                    NAME_COND_GoodsID, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Goods,
                     },
@@ -350,7 +350,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_GoodsClass,
                 new ConditionData(
-                    NAME_COND_GoodsClass, ValueArgs.Type.String,
+                    NAME_COND_GoodsClass, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.GoodsClass,
                     },
@@ -361,7 +361,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_ItemID,
                 new ConditionData(
-                    NAME_COND_ItemID, ValueArgs.Type.Bool,
+                    NAME_COND_ItemID, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.Item,
                     },
@@ -371,7 +371,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_ItemClass,
                 new ConditionData(
-                    NAME_COND_ItemClass, ValueArgs.Type.String,
+                    NAME_COND_ItemClass, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.ItemClass,
                     },
@@ -391,7 +391,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_COND_CurrentScene,
                 new ConditionData(
-                    NAME_COND_CurrentScene, ValueArgs.Type.String,
+                    NAME_COND_CurrentScene, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -401,7 +401,7 @@ public class Player : Character {
                     "在[0]", true)},
             {NAME_COND_NotInScene,
                 new ConditionData(
-                    NAME_COND_NotInScene, ValueArgs.Type.String,
+                    NAME_COND_NotInScene, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -411,7 +411,7 @@ public class Player : Character {
                     "不在[0]", true)},
             {NAME_COND_MakingItem,
                 new ConditionData(
-                    NAME_COND_MakingItem, ValueArgs.Type.Bool,
+                    NAME_COND_MakingItem, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.ItemFormula,
                     },
@@ -421,7 +421,7 @@ public class Player : Character {
                     "制作[0]中", true)},
             {NAME_COND_MakingItemClass,
                 new ConditionData(
-                    NAME_COND_MakingItemClass, ValueArgs.Type.Bool,
+                    NAME_COND_MakingItemClass, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.ItemMakeClass,
                     },
@@ -431,7 +431,7 @@ public class Player : Character {
                     "制作[0]类道具中", true)},
             {NAME_COND_HaveItemFormula,
                 new ConditionData(
-                    NAME_COND_HaveItemFormula, ValueArgs.Type.Bool,
+                    NAME_COND_HaveItemFormula, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.ItemFormula,
                     },
@@ -441,7 +441,7 @@ public class Player : Character {
                     "持有[0]制作配方", true)},
             {NAME_COND_NotHaveItemFormula,
                 new ConditionData(
-                    NAME_COND_NotHaveItemFormula, ValueArgs.Type.Bool,
+                    NAME_COND_NotHaveItemFormula, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.ItemFormula,
                     },
@@ -454,7 +454,7 @@ public class Player : Character {
         _funcDict = new Dictionary<string, FunctionData>(){
             {NAME_FUNC_ChangeHome,
                 new FunctionData(
-                    NAME_FUNC_ChangeHome, ValueArgs.Type.String,
+                    NAME_FUNC_ChangeHome, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -465,7 +465,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_FUNC_ChangeSchool,
                 new FunctionData(
-                    NAME_FUNC_ChangeSchool, ValueArgs.Type.String,
+                    NAME_FUNC_ChangeSchool, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -476,7 +476,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_FUNC_AddSceneJurisdiction,
                 new FunctionData(
-                    NAME_FUNC_AddSceneJurisdiction, ValueArgs.Type.String,
+                    NAME_FUNC_AddSceneJurisdiction, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -487,7 +487,7 @@ public class Player : Character {
                     "解锁场景[0]", true)},
             {NAME_FUNC_RemoveSceneJurisdiction,
                 new FunctionData(
-                    NAME_FUNC_RemoveSceneJurisdiction, ValueArgs.Type.String,
+                    NAME_FUNC_RemoveSceneJurisdiction, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -498,7 +498,7 @@ public class Player : Character {
                     "移除[0]场景权限")},
             {NAME_FUNC_AddActionJurisdiction,
                 new FunctionData(
-                    NAME_FUNC_AddActionJurisdiction, ValueArgs.Type.String,
+                    NAME_FUNC_AddActionJurisdiction, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.ActionClass,
                     },
@@ -509,7 +509,7 @@ public class Player : Character {
                     "添加[0]类行为权限")},
             {NAME_FUNC_RemoveActionJurisdiction,
                 new FunctionData(
-                    NAME_FUNC_RemoveActionJurisdiction, ValueArgs.Type.String,
+                    NAME_FUNC_RemoveActionJurisdiction, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.ActionClass,
                     },
@@ -520,7 +520,7 @@ public class Player : Character {
                     "移除[0]类行为权限")},
             {NAME_FUNC_MoveToScene,
                 new FunctionData(
-                    NAME_FUNC_MoveToScene, ValueArgs.Type.String,
+                    NAME_FUNC_MoveToScene, ValueArgs.Type.Index,
                     new List<ArgsInputType>() {
                         ArgsInputType.Scene,
                     },
@@ -600,7 +600,7 @@ public class Player : Character {
                     string.Empty)},
             {NAME_FUNC_Died,
                 new FunctionData(
-                    NAME_FUNC_Died, ValueArgs.Type.Bool,
+                    NAME_FUNC_Died, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.String,
                     },
@@ -637,7 +637,7 @@ public class Player : Character {
                     "[0]类行为等级补正[1]")},
             {NAME_FUNC_AddItemFormula,
                 new FunctionData(
-                    NAME_FUNC_AddItemFormula, ValueArgs.Type.Bool,
+                    NAME_FUNC_AddItemFormula, ValueArgs.Type.String,
                     new List<ArgsInputType>() {
                         ArgsInputType.ItemFormula,
                     },
@@ -648,7 +648,7 @@ public class Player : Character {
                     "获得配方[0]")},
 			{NAME_FUNC_AttributeFunction,
 				new FunctionData(
-					NAME_FUNC_AttributeFunction, ValueArgs.Type.Bool,
+					NAME_FUNC_AttributeFunction, ValueArgs.Type.String,
 					new List<ArgsInputType>() {
 						ArgsInputType.String,
 					},

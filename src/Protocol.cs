@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 public partial class Protocol : MonoBehaviour
 {
-    const string url = "http://203.0.113.10:7001/";
+    public static string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:7001/";
 
     public static string passport = "YOUR_PASSPORT";
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GameLogic;
-using GameWorld;
 using System.Linq;
 using System.Xml;
 
@@ -403,17 +402,17 @@ public class SkillManager
     //事件处理
     void _onSkillLevelUp(Skill sk, int oldLv, int newLv)
     {
-        Player._onSkillLevelUpgraded(sk, oldLv, newLv);
+        GameWorld.Player._onSkillLevelUpgraded(sk, oldLv, newLv);
     }
     void _onSkillLevelDown(Skill sk, int oldLv, int newLv)
     {
-        Player._onSkillLevelDown(sk, oldLv, newLv);
+        GameWorld.Player._onSkillLevelDown(sk, oldLv, newLv);
     }
     void _onSkillExpAdded(Skill sk, int add)
     {
         if (!m_visible)
             m_visible = true;
-        Player._onSkillExpAdded(sk, add);
+        GameWorld.Player._onSkillExpAdded(sk, add);
     }
     //为技能函数详细.
     bool _addMethodEntry(ref List<FunctionEntry> metList, int objEnum, int methodEnum, string args)

@@ -8,6 +8,7 @@ public class UI_ImageState : MonoBehaviour
 {
 	// data
 	public uint state = 0;
+	public static class State { public const uint Off = 0, On = 1; }
 	public List<Color> colorList = new List<Color>();
 
 	// local

@@ -134,7 +134,20 @@ namespace GameLogic
 			IndexStringValue,
 			StringValue,
 			StringValueArray,
-			StringBool
+			StringBool,
+			UInt_Double_String,
+			Single = Value, Int = Value, int_ = Value, 双精 = Value, 用于比较_Double = Value,
+			Range = ValueArray, IntRange = ValueArray, UIntRange = ValueArray, intList = ValueArray, 双精多 = ValueArray,
+			Str = String, Check = String,
+			Double = StringArray, Value2Name_Double = StringArray,
+			用于比较_Bool = Bool,
+			BOOL = Index, MaskValue = Index, ShowSome = Index, _INDEX = Index,
+			UInt_String = IndexString,
+			双精索引 = IndexValue, IndexInt = IndexValue, UInt_Double = IndexValue, StringInt = IndexValue, ShowNumIntFloat = IndexValue,
+			HANDLE = IndexValueArray, ShowStrIndex = IndexValueArray, StringIntList = IndexValueArray, _INT_INT_INT = IndexValueArray,
+			BoolInt = StringValue, Value2Mix = StringValue, StrValue = StringValue, _STRING_INT = StringValue,
+			ShowStr = StringValueArray, _STRING_INT_INT = StringValueArray,
+			_STRING_BOOL = StringBool
 		}
 		public int index;
 		public double value;
@@ -202,6 +215,8 @@ namespace GameLogic
 					return buildStringValueArrayArgs( str );
 				case ValueArgs.Type.StringBool:
 					return buildStringBoolArgs( str );
+				case ValueArgs.Type.UInt_Double_String:
+					return buildIndexValueStringArgs( str );
 				default:
 					return null;
 			}
@@ -349,6 +364,13 @@ namespace GameLogic
 			}
 
 			return null;
+		}
+
+		public static ValueArgs buildIndexValueStringArgs( string str )
+		{
+			// "index,value,string": the order the editor writes UInt, Double, String in.
+			string[] strs = str.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries );
+			return strs.Length == 3 ? new ValueArgs() { index = int.Parse( strs[0] ), value = double.Parse( strs[1] ), str = strs[2] } : null;
 		}
 
 		public static ValueArgs buildStringValueArgs( string str )

@@ -5,12 +5,6 @@ using System.Xml;
 using System.Linq;
 
 using UnityEngine;
-using GameEditor;
-using VelriLor.Meta;
-using Base;
-using Form;
-using MediaPlatform;
-using LogicEditor;
 
 namespace GameLogic
 {

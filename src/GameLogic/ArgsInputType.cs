@@ -1,0 +1,56 @@
+namespace GameLogic
+{
+	/// <summary>
+	/// Kind of one argument of a condition or function, which picks the editor widget for it. Method
+	/// configs name these by text (Enum.Parse), so the names are part of the data.
+	/// </summary>
+	public enum ArgsInputType
+	{
+		Bool,
+		Int,
+		UInt,
+		Double,
+		String,
+		Ratio,
+		Season,
+		Hour,
+		Minute,
+		Limit,
+		TimeRange,
+		IntRange,
+		UIntRange,
+		DoubleRange,
+		RatioRange,
+		Event,
+		EventClass,
+		Scene,
+		Goods,
+		GoodsClass,
+		GoodsIndex,
+		Action,
+		ActionClass,
+		ActionLevel,
+		Buff,
+		BuffClass,
+		BuffLevel,
+		BuffCount,
+		Item,
+		ItemClass,
+		ItemLevel,
+		ItemDurability,
+		ItemLifeTime,
+		ItemUsageRate,
+		ItemState,
+		ItemFormula,
+		ItemMakeClass,
+		Objective,
+		ObjectiveClass,
+		Feature,
+		FeatureMainClass,
+		FeatureSubClass,
+		Condition,
+		Minus,
+		Dropdown,
+		DropdownRange,
+	}
+}

@@ -1,0 +1,151 @@
+// Stand-in for Unity: GameObject (a node of the scene tree holding components; SetActive sends Awake/OnEnable/OnDisable).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        internal Transform m_transform;
+        bool m_activeSelf = true;
+        internal bool m_asset;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, new Type[0]) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            m_transform = (Transform)createComponent(typeof(Transform));
+            StandIn.register(this);
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public Transform transform { get { return m_transform; } }
+        public GameObject gameObject { get { return this; } }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public bool CompareTag(string t) { return tag == t; }
+        public bool activeSelf { get { return m_activeSelf; } }
+        public bool activeInHierarchy
+        {
+            get { return m_activeSelf && !m_destroyed && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
+        }
+        public bool isStatic { get; set; }
+
+        internal void setActiveRaw(bool value) { m_activeSelf = value; }
+        public void SetActive(bool value)
+        {
+            if (m_activeSelf == value) return;
+            m_activeSelf = value;
+            StandIn.refreshTree(this);
+        }
+
+        // Creates the component object with its owner already set, so field initialisers may use it.
+        internal Component createComponent(Type type)
+        {
+            Component prev = null;
+            Component.s_owner = this;
+            try { prev = (Component)Activator.CreateInstance(type, true); }
+            catch (System.Reflection.TargetInvocationException e) { throw e.InnerException ?? e; }
+            finally { Component.s_owner = null; }
+            prev.m_gameObject = this;
+            m_components.Add(prev);
+            StandIn.added(prev);
+            return prev;
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
+            {
+                Debug.LogError("AddComponent: cannot add " + type.Name);
+                return null;
+            }
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (need != null && GetComponent(need) == null && need != type) AddComponent(need);
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type.IsInstanceOfType(m_transform)) return m_transform;
+                Transform old = m_transform;
+                var t = (Transform)createComponent(type);
+                m_components.Remove(t);
+                m_components[m_components.IndexOf(old)] = t;
+                t.takeOver(old);
+                m_transform = t;
+                return t;
+            }
+            Component c = createComponent(type);
+            if (!StandIn.loading) StandIn.applySerializationRules(c, false);
+            if (c is MonoBehaviour mb) StandIn.refresh(mb);
+            return c;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_components) if (type.IsInstanceOfType(c) && c.isAlive) return c;
+            return null;
+        }
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(string type)
+        {
+            return m_components.FirstOrDefault(c => c.isAlive && c.GetType().Name == type);
+        }
+        public Component[] GetComponents(Type type) { return m_components.Where(c => c.isAlive && type.IsInstanceOfType(c)).ToArray(); }
+        public T[] GetComponents<T>() { return m_components.Where(c => c.isAlive && c is T).Cast<T>().ToArray(); }
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+
+        internal IEnumerable<GameObject> subtree(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) yield break;
+            yield return this;
+            foreach (Transform ch in m_transform.m_children.ToArray())
+                foreach (GameObject g in ch.gameObject.subtree(includeInactive)) yield return g;
+        }
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return subtree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
+        }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive));
+        }
+        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            return subtree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
+        }
+        public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (Transform t = m_transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        public void SendMessage(string methodName) { foreach (Component c in m_components.ToArray()) StandIn.send(c, methodName); }
+
+        // An active object by name, or by path ("a/b", "/root/a") when the name holds '/'.
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in StandIn.allObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (!name.Contains("/") ? go.name == name
+                    : name.StartsWith("/") ? "/" + StandIn.pathOf(go) == name : ("/" + StandIn.pathOf(go)).EndsWith("/" + name)) return go;
+            }
+            return null;
+        }
+        public static GameObject FindWithTag(string tag) { return StandIn.allObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return StandIn.allObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+    }
+}
