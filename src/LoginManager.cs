@@ -972,7 +972,7 @@ public class LoginManager : MonoBehaviour
     }
 
     //真正删除事件
-    void DeleteEvent()
+    public void DeleteEvent()
     {
         uiDeleteTips.SetActive(false);
         // A local event the server never accepted is removed only on the client. One that came
