@@ -10,19 +10,20 @@
 //   looked up by class name (simple or full) in every loaded assembly (the game's types are in "Game").
 //   RectTransform may be named as a component; children of a RectTransform object get one too.
 // - field=value sets a field or settable property of the nearest component named before it that has
-//   it (else of any component on the object). Values: numbers, true/false, enum names, strings (quote
+//   it (else of any component on the object); "field.sub=value" a field of a [Serializable] value in a field.
+//   The serialization rules below leave a field that the text sets as it is ("list=" stays an empty list). Values: numbers, true/false, enum names, strings (quote
 //   them when they hold spaces), "x,y[,z]" for vectors, "r,g,b[,a]" for colours, "a,b,c" for
 //   arrays/lists of scalars, "1,2;3,4" for arrays/lists of vectors or colours. An asset-typed field
 //   (Sprite, AudioClip, Material, ...) takes Resources path "Icons/Apple" if that exists, else a blank
 //   asset of that name; a Component/GameObject-typed field given a path without "@" takes the prefab at that
-//   Resources path (a scene's reference to a prefab asset). "@path" refers to another object by path below this object ("@Frame/Text"),
+//   Resources path (a scene's reference to a prefab asset), and nothing ("field=") is None. "@path" refers to another object by path below this object ("@Frame/Text"),
 //   "@/path" from the placeholder's root, "@." to the object itself; a Component-typed field takes
 //   that object's component of the field's type. Lists of references: "@a,@b". A UnityEvent field (a Button's
 //   onClick...) takes persistent listeners as Unity's inspector sets them: "@/Canvas/Panel:LoginManager.Open", several
 //   comma separated; "GameObject.method" names a method of the object itself.
 // - Object keys (when no component has such a field): active=false, layer=N, tag=T.
 // After building, Unity's serialization rules are applied: serialized strings/arrays/lists/[Serializable]
-// values are never null, and Component/GameObject references left empty are wired to blank children named
+// values are never null, and Component/GameObject references left empty (not [HideInInspector] ones) are wired to blank children named
 // after the field (an existing child of that name is used). Scene loads then get Awake/OnEnable.
 using System;
 using System.Collections;
@@ -37,6 +38,7 @@ namespace UnityEngine
     internal static class Placeholder
     {
         internal static bool s_asset;
+        static int s_depth; // prefabs load while a scene's fields are assigned
         static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 
         class Pending { public GameObject go; public Component comp; public string key, value; }
@@ -45,6 +47,7 @@ namespace UnityEngine
         {
             bool wasAsset = s_asset;
             s_asset = asset;
+            s_depth++;
             StandIn.beginLoading();
             var roots = new List<GameObject>();
             try
@@ -70,7 +73,11 @@ namespace UnityEngine
                             if (!(c is Transform)) Serialization.fillNulls(c, true);
                 Serialization.s_blanks.Clear();
             }
-            finally { StandIn.endLoading(); s_asset = wasAsset; }
+            finally
+            {
+                StandIn.endLoading(); s_asset = wasAsset;
+                if (--s_depth == 0) Serialization.s_written.Clear();
+            }
             if (!asset) foreach (GameObject root in roots) StandIn.refreshTree(root);
             return roots.FirstOrDefault();
         }
@@ -124,8 +131,9 @@ namespace UnityEngine
             t = search(name);
             if (t == null)
             {
-                // The game's assembly may not be loaded yet when nothing has touched its types.
-                try { Assembly.Load(new AssemblyName("Game")); } catch (System.IO.IOException) { }
+                // The game's assembly (and those it uses, GAF...) may not be loaded yet when nothing has touched their types.
+                try { foreach (AssemblyName n in Assembly.Load(new AssemblyName("Game")).GetReferencedAssemblies()) Assembly.Load(n); }
+                catch (System.IO.IOException) { }
                 t = search(name);
             }
             if (t != null) s_types[name] = t;
@@ -150,12 +158,22 @@ namespace UnityEngine
             var order = new List<Component>();
             if (p.comp != null) order.Add(p.comp);
             order.AddRange(p.go.m_components.Where(c => c != p.comp));
+            int dot = p.key.LastIndexOf('.');
             foreach (Component c in order)
             {
+                if (dot > 0)
+                {
+                    // "pose.front=...": a field of a [Serializable] value held in a field of the component.
+                    object owner = c;
+                    foreach (string k in p.key.Substring(0, dot).Split('.')) owner = owner == null ? null : fieldOf(owner.GetType(), k)?.GetValue(owner);
+                    FieldInfo nf = owner == null ? null : fieldOf(owner.GetType(), p.key.Substring(dot + 1));
+                    if (nf != null) { nf.SetValue(owner, parse(p.value, nf.FieldType, p.go, roots)); Serialization.s_written.Add((owner, nf.Name)); return; }
+                    continue;
+                }
                 for (Type t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 {
                     FieldInfo f = t.GetField(p.key, Members | BindingFlags.DeclaredOnly);
-                    if (f != null && !f.IsStatic) { f.SetValue(c, parse(p.value, f.FieldType, p.go, roots)); return; }
+                    if (f != null && !f.IsStatic) { f.SetValue(c, parse(p.value, f.FieldType, p.go, roots)); Serialization.s_written.Add((c, f.Name)); return; }
                     PropertyInfo pr = t.GetProperty(p.key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
                     if (pr != null && pr.CanWrite) { pr.SetValue(c, parse(p.value, pr.PropertyType, p.go, roots)); return; }
                 }
@@ -167,6 +185,13 @@ namespace UnityEngine
                 case "tag": p.go.tag = p.value; return;
             }
             Debug.LogError("Placeholder: no field " + p.key + " on " + p.go.name);
+        }
+
+        static FieldInfo fieldOf(Type type, string name)
+        {
+            for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
+                if (t.GetField(name, Members | BindingFlags.DeclaredOnly) is FieldInfo f && !f.IsStatic) return f;
+            return null;
         }
 
         static object parse(string v, Type t, GameObject at, List<GameObject> roots)
@@ -212,6 +237,7 @@ namespace UnityEngine
                 return Resources.Load(v, t) ?? blankAsset(t, v);
             if (typeof(Object).IsAssignableFrom(t))
             {
+                if (v.Length == 0) return null; // "field=": None
                 Object prefab = Resources.Load(v, t);
                 if (prefab == null) Debug.LogError("Placeholder: no prefab " + v + " with " + t.Name);
                 return prefab;

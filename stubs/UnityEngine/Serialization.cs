@@ -58,20 +58,23 @@ namespace UnityEngine
             if (depth > 7) return;
             foreach (FieldInfo f in serializedFields(target.GetType()))
             {
+                if (s_written.Contains((target, f.Name))) continue;
                 Type t = f.FieldType;
+                // The inspector cannot wire a hidden field, so a scene or prefab leaves its references None.
+                bool wire = fillReferences && !f.IsDefined(typeof(HideInInspector), true);
                 object v = f.GetValue(target);
                 if (v == null)
                 {
                     if (t == typeof(string)) v = "";
                     else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                     else if (isList(t) || isPlainClass(t)) v = newInstance(t);
-                    else if (fillReferences) v = blank(owner, f.Name, t, depth);
+                    else if (wire) v = blank(owner, f.Name, t, depth);
                     if (v == null) continue;
                     f.SetValue(target, v);
                 }
                 if (!(v is IList list)) { if (isPlainClass(t)) fill(v, owner, fillReferences, depth + 1); continue; }
                 Type el = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                if (fillReferences && list.Count == 0 && typeof(Object).IsAssignableFrom(el))
+                if (wire && list.Count == 0 && typeof(Object).IsAssignableFrom(el))
                 {
                     // An empty list of references in a blank prefab gets one blank element.
                     object one = blank(owner, f.Name, el, depth);
@@ -89,6 +92,8 @@ namespace UnityEngine
         }
 
         internal static readonly HashSet<GameObject> s_blanks = new HashSet<GameObject>();
+        /// <summary>Fields set by a placeholder's text while it loads (owner, field name): the rules leave them as written.</summary>
+        internal static readonly HashSet<(object, string)> s_written = new HashSet<(object, string)>();
 
         // A blank child named after the field carrying the wanted component (an existing child of that name is used).
         // A reference to a script type that an ancestor carries (any type, inside a blank child) points at that
