@@ -70,14 +70,23 @@ static class Program
         StandIn.frame(); // the frame that sees the input
     }
 
-    // Every active, non-empty Text with its path, then every active clickable object.
+    // Every active, non-empty Text and Slider value with its path, then every active clickable object, then every
+    // active world collider with the screen point that taps it.
     static void screen()
     {
         var all = StandIn.allObjects().Where(g => g.activeInHierarchy).ToList();
         foreach (GameObject g in all)
+        {
             foreach (Text t in g.GetComponents<Text>())
                 if (t.enabled && t.text.Length > 0) Console.WriteLine("text  " + StandIn.pathOf(g) + ": " + t.text.Replace("\n", "\\n"));
+            foreach (Slider s in g.GetComponents<Slider>()) Console.WriteLine("value " + StandIn.pathOf(g) + ": " + s.value.ToString("0.###", CultureInfo.InvariantCulture));
+        }
         foreach (GameObject g in all.Where(PointerInput.isClickable)) Console.WriteLine("click " + StandIn.pathOf(g));
+        foreach (GameObject g in all.Where(g => g.GetComponent<BoxCollider2D>() is BoxCollider2D c && c.enabled && Camera.main != null))
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "world {0} ({1:0} {2:0})", StandIn.pathOf(g), p.x, p.y));
+        }
     }
 
     // A line for each exception since the last command (their traces were printed as they were thrown).

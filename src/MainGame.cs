@@ -616,6 +616,8 @@ public class MainGame : StageManager
         {
             FileStream fsb = new FileStream(filenameBk, FileMode.OpenOrCreate);
             fsb.SetLength(0);
+            // Stored inverted as data.sav is, the form _loadGameDataBytes reads back.
+            for (int i = 0; i < bytes.Length; i++) bytes[i] = (byte)(255 - bytes[i]);
             fsb.Write(bytes, 0, bytes.Length);
             fsb.Close();
         }
@@ -734,7 +736,8 @@ public class MainGame : StageManager
                 return false;
             }
         }
-        MemoryStream ms = new MemoryStream(bytes);
+        // The reader takes the XML alone, without the check tag that writeBinaryExtStr appended.
+        MemoryStream ms = new MemoryStream(bytes, 0, bytes.Length - 8 - System.Text.Encoding.UTF8.GetByteCount(Func.readBinaryExtStr(bytes)));
 
         XmlTextReader xReader = new XmlTextReader(ms);
         xReader.XmlResolver = null;

@@ -10,7 +10,8 @@
 //   looked up by class name (simple or full) in every loaded assembly (the game's types are in "Game").
 //   RectTransform may be named as a component; children of a RectTransform object get one too.
 // - field=value sets a field or settable property of the nearest component named before it that has
-//   it (else of any component on the object); "field.sub=value" a field of a [Serializable] value in a field.
+//   it (else of any component on the object); "field.sub=value" a field of a [Serializable] value in a field
+//   ("list.0.sub=value": of element 0 of a List<> of them, added when missing).
 //   The serialization rules below leave a field that the text sets as it is ("list=" stays an empty list). Values: numbers, true/false, enum names, strings (quote
 //   them when they hold spaces), "x,y[,z]" for vectors, "r,g,b[,a]" for colours, "a,b,c" for
 //   arrays/lists of scalars, "1,2;3,4" for arrays/lists of vectors or colours. An asset-typed field
@@ -165,7 +166,7 @@ namespace UnityEngine
                 {
                     // "pose.front=...": a field of a [Serializable] value held in a field of the component.
                     object owner = c;
-                    foreach (string k in p.key.Substring(0, dot).Split('.')) owner = owner == null ? null : fieldOf(owner.GetType(), k)?.GetValue(owner);
+                    foreach (string k in p.key.Substring(0, dot).Split('.')) owner = owner == null ? null : owner is IList l && int.TryParse(k, out int i) ? element(l, i) : fieldOf(owner.GetType(), k)?.GetValue(owner);
                     FieldInfo nf = owner == null ? null : fieldOf(owner.GetType(), p.key.Substring(dot + 1));
                     if (nf != null) { nf.SetValue(owner, parse(p.value, nf.FieldType, p.go, roots)); Serialization.s_written.Add((owner, nf.Name)); return; }
                     continue;
@@ -185,6 +186,13 @@ namespace UnityEngine
                 case "tag": p.go.tag = p.value; return;
             }
             Debug.LogError("Placeholder: no field " + p.key + " on " + p.go.name);
+        }
+
+        // Element i of a List<> of [Serializable] values, added (with those before it) when the list is shorter.
+        static object element(IList list, int i)
+        {
+            while (list.Count <= i) list.Add(Serialization.newInstance(list.GetType().GetGenericArguments()[0]));
+            return list[i];
         }
 
         static FieldInfo fieldOf(Type type, string name)

@@ -56,6 +56,11 @@ namespace UnityEngine
             Time.reset();
             Input.reset();
             Resources.clearCache();
+            // Unity reloads the scripts' domain when play starts again: the game's singletons start over.
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game"))
+                foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters))
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
         }
 
         /// <summary>Builds objects from placeholder text as scene objects: all are made and wired first, then Awake/OnEnable.</summary>
