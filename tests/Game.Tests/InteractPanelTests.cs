@@ -1,14 +1,9 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class InteractPanelTests
 {
-    static void click(string name) { Assert.True(PointerInput.click(StandIn.findActive(name)), name); StandIn.frames(30); }
-
     static string[] names(GameUI_InteractOption opt)
     {
         return opt.GetComponentsInChildren<GameUI_InteractItemOption>().Select(o => o.uiName.text).ToArray();
@@ -19,16 +14,11 @@ public class InteractPanelTests
     [Fact]
     public void TouchedStorageOpensPanelAndTakeMovesItem()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "interact-" + Guid.NewGuid().ToString("N"));
-        try
+        using (new MainScene())
         {
-            StandIn.reset();
-            Application.persistentDataPath = dir;
-            StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
-            StandIn.frame();
-            click("uiNewGameBtn");
-            click("Page1");
-            click("Page2");
+            MainScene.click("uiNewGameBtn", 30);
+            MainScene.click("Page1", 30);
+            MainScene.click("Page2", 30);
             Goods cabinet = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>()
                 .Single(g => g.storeType == Goods.StoreType.Storage);
             Vector3 p = Camera.main.WorldToScreenPoint(cabinet.transform.position);
@@ -41,13 +31,12 @@ public class InteractPanelTests
             Assert.Empty(names(frame.uiPlayerOpt));
             Assert.Equal(new[] { "橘子", "面包", "毛巾" }, names(goodsOpt));
 
-            click("uiSubFuncBtn");
+            MainScene.click("uiSubFuncBtn", 30);
             Assert.Equal(new[] { "橘子" }, names(frame.uiPlayerOpt));
             Assert.Equal(new[] { "面包", "毛巾" }, names(goodsOpt));
             Assert.Equal("橘子", GameWorldManager.instance.player.goodsPack.itemList.Single().uName);
             Assert.Equal(2, cabinet.goodsPack.itemList.Count);
             Assert.Empty(StandIn.exceptions);
         }
-        finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
     }
 }

@@ -1,26 +1,17 @@
 using System;
-using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class NewGameTests
 {
-    static void click(string name) { Assert.True(PointerInput.click(StandIn.findActive(name)), name); StandIn.frame(); }
-
     // New Game opens a home scene; the settings' lobby exit saves and returns to the title, whose Continue loads
     // the same scene, game time and attributes back (MainGame's inverted, tagged save).
     [Fact]
     public void ExitSavesAndContinueRestores()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "newgame-" + Guid.NewGuid().ToString("N"));
-        try
+        using (new MainScene())
         {
-            StandIn.reset();
-            Application.persistentDataPath = dir;
-            StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
-            StandIn.frame();
-            click("uiNewGameBtn");
+            MainScene.click("uiNewGameBtn");
             StandIn.frames(3);
             StandIn.pressKey(KeyCode.F2);
             StandIn.frames(2);
@@ -32,9 +23,9 @@ public class NewGameTests
 
             StandIn.pressKey(KeyCode.Escape);
             StandIn.frame();
-            click("LobbyBtn");
+            MainScene.click("LobbyBtn");
             Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
-            click("uiOldGameBtn");
+            MainScene.click("uiOldGameBtn");
             StandIn.frames(3);
 
             Assert.True(MainGame.instance.isLoadSaveData);
@@ -43,6 +34,5 @@ public class NewGameTests
             Assert.Equal(constitution, w.player.info.Constitution.value);
             Assert.Empty(StandIn.exceptions);
         }
-        finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
     }
 }

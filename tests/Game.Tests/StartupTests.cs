@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -11,13 +9,8 @@ public class StartupTests
     [Fact]
     public void MainSceneBootsToTitleAndOpensCommunity()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "startup-" + Guid.NewGuid().ToString("N"));
-        try
+        using (new MainScene())
         {
-            StandIn.reset();
-            Application.persistentDataPath = dir;
-            StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
-            StandIn.frame();
             Assert.Empty(StandIn.exceptions);
             Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
             Assert.True(PointerInput.isClickable(StandIn.findActive("uiNewGameBtn")));
@@ -25,6 +18,5 @@ public class StartupTests
             Assert.True(PointerInput.click(StandIn.findActive("uiCommunityBtn")));
             Assert.True(PointerInput.isClickable(StandIn.findActive("uiDefaultFrame/LoginBtn")));
         }
-        finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
     }
 }
