@@ -1,0 +1,97 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class PlayerStatusTests
+{
+    static void newGame()
+    {
+        MainScene.click("uiNewGameBtn", 30);
+        MainScene.click("Page1", 30);
+        MainScene.click("Page2", 30);
+    }
+
+    // A line typed into the play screen's command console.
+    static void command(string text)
+    {
+        InputField field = StandIn.findActive("uiCommand").GetComponent<InputField>();
+        field.TypeText(text);
+        field.EndEdit();
+        StandIn.frames(2);
+    }
+
+    // A buff added at the console gets a HUD button named after it; holding the button shows its name and
+    // description, its one-off effect (体质 -100) holds while it lasts and is undone when it is removed.
+    [Fact]
+    public void ConsoleBuffShowsButtonTipAndEffect()
+    {
+        using (new MainScene())
+        {
+            newGame();
+            Player player = GameWorldManager.instance.player;
+            command("体质 500");
+            command("buff 绝症");
+            Assert.Equal(400, player.info.Constitution.value);
+
+            GameObject btn = StandIn.findActive("uiBuffBtnGroup/绝症");
+            Assert.Equal("绝症", btn.GetComponentInChildren<Text>().text);
+            EventTriggerListener.Get(btn).OnPointerDown(new PointerEventData(EventSystem.current));
+            StandIn.frame();
+            GameObject tips = StandIn.findActive("GameSceneUI2/uiTips");
+            Assert.Equal(new[] { "绝症", "无法治愈的疾病,身体一天天衰弱下去" },
+                         tips.GetComponentsInChildren<Text>().Select(t => t.text).ToArray());
+            EventTriggerListener.Get(btn).OnPointerUp(new PointerEventData(EventSystem.current));
+            Assert.False(tips.activeSelf);
+
+            command("buff -绝症");
+            Assert.Equal(500, player.info.Constitution.value);
+            Assert.Null(StandIn.findActive("uiBuffBtnGroup/绝症"));
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    // An objective added at the console gets a HUD row and an entry in the objective frame; once its condition
+    // holds (饱食度 over 800) it is done: the reward (金钱 +10) is paid, the row goes and the flag says done.
+    [Fact]
+    public void ConsoleObjectiveShowsAndCompletes()
+    {
+        using (new MainScene())
+        {
+            newGame();
+            Player player = GameWorldManager.instance.player;
+            command("obj mvo1");
+            Assert.Equal("吃饱饭", StandIn.findActive("uiObjectives/ObjectiveItem(Clone)/Title").GetComponent<Text>().text);
+            MainScene.click("uiObjectiveBtn");
+            Assert.Equal("饱食度大于800", StandIn.findActive("ObjectiveOption(Clone)/uiDesc").GetComponent<Text>().text);
+            MainScene.click("uiObjectiveFrame/UiMainFrame/CloseBtn");
+
+            double money = player.money;
+            command("饱食度 900");
+            Assert.Equal(money + 10, player.money);
+            Assert.Null(StandIn.findActive("uiObjectives/ObjectiveItem(Clone)"));
+            Assert.Equal(1, player.flagData.objectiveFlag["mvo1"]);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    // Age 12 ends the game (not as a death): back at the title, the end aside plays its curtain out and
+    // leaves game time running again (GameWorldManager.gameAsideCount back at 0).
+    [Fact]
+    public void AgeTwelveEndsGameWithEndAside()
+    {
+        using (new MainScene())
+        {
+            newGame();
+            command("年龄 12");
+            Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
+            GameAside aside = Object.FindObjectOfType<GameAside>();
+            Assert.IsNotType<GameAsideDeath>(aside);
+            StandIn.frames(60);
+            Assert.True(aside == null);
+            Assert.Equal(0, GameWorldManager.instance.gameAsideCount);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+}
