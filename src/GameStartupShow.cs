@@ -9,7 +9,7 @@ public class GameStartupShow : MonoBehaviour
 	/** 淡入淡出时间 */
 	public float fadeInOutTime = 0.5f; // sec
 	/// <summary>
-	/// These fields are not used in this class; close() does nothing here.
+	/// These fields are not used in this class.
 	/// </summary>
 	private float m_fadeInTimer;
 	private float m_fadeOutTimer;
@@ -20,5 +20,7 @@ public class GameStartupShow : MonoBehaviour
 	// Function
 	public void close()
 	{
+		startupStage.onGameShowClosed();
+		Destroy(gameObject);
 	}
 }

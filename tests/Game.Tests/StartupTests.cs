@@ -19,4 +19,20 @@ public class StartupTests
             Assert.True(PointerInput.isClickable(StandIn.findActive("uiDefaultFrame/LoginBtn")));
         }
     }
+
+    // Idle at the title, the startup show starts after its wait, and when its play time is over it closes and
+    // the wait starts again.
+    [Fact]
+    public void StartupShowCloses()
+    {
+        using (new MainScene())
+        {
+            var stage = (GameStartupStage)MainGame.instance.currentStage;
+            StandIn.frames((int)((stage.gameStartShowWaitTime + 1f) / Time.deltaTime));
+            Assert.Single(Object.FindObjectsOfType<GameStartupShow>());
+            StandIn.frames((int)(stage.gameStartShowPlayTime / Time.deltaTime));
+            Assert.Empty(Object.FindObjectsOfType<GameStartupShow>());
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
 }
