@@ -453,6 +453,8 @@ public class GameEventEditor : GameEditorBase {
         if (data.insideId == 0) {
             data.insideId = ++m_curDataIdx;
             data.id = m_userId + "_" + data.insideId.ToString();
+            uiTextID.text = data.id;
+            uiTextInsideID.text = data.insideId.ToString();
         }
         else {
             data.id = uiTextID.text;

@@ -47,7 +47,7 @@ public bool empty { get {
     /// </summary>
     public void getValue(ref List<FunctionEntry> result) {
         result = new List<FunctionEntry>();
-        FunctionEntryButton[] objArr = uiGroup.GetComponentsInChildren<FunctionEntryButton>();
+        FunctionEntryButton[] objArr = uiGroup.GetComponentsInChildren<FunctionEntryButton>(true);
             foreach (FunctionEntryButton bt in objArr) {
                 FunctionEntry fe = bt.funcEntry;
                 if (fe != null) {

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using GameLogic;
+using Xunit;
+
+public class EditorTests
+{
+    static void waitFor(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++) { StandIn.frame(); Thread.Sleep(10); }
+        Assert.True(done(), string.Join("\n", StandIn.exceptions));
+    }
+
+    static void type(string name, string text) { StandIn.findActive(name).GetComponent<InputField>().TypeText(text); StandIn.frame(); }
+
+    // The active picker button (node, method) whose label reads TEXT.
+    static void pick(string text)
+    {
+        GameObject go = StandIn.allObjects().First(g => g.activeInHierarchy && g.GetComponent<EventTriggerListener>() != null
+            && g.GetComponentInChildren<Text>() != null && g.GetComponentInChildren<Text>().text == text);
+        Assert.True(PointerInput.click(go), text);
+        StandIn.frame();
+    }
+
+    // Logged in to the community, a new event is filled in the editor (name, story, age and time range, a default
+    // result with one effect picked through the logic tree), kept with Ctrl+S and saved: LoginManager writes it to
+    // the local .ent, which reads back as the event, and uploads it under the account's next index.
+    [Fact]
+    public void NewEventIsFilledSavedAndUploaded()
+    {
+        var server = new CommunityServer();
+        Protocol.url = server.start(0);
+        try
+        {
+            using (new MainScene())
+            {
+                LoginManager lm = LoginManager.instance;
+                MainScene.click("uiCommunityBtn");
+                lm.orderNum.text = "20240101";
+                lm.phoneNum.text = "13800000000";
+                string key = server.markPaid("20240101", "13800000000");
+                lm.GetInvite();
+                waitFor(() => lm.inviteKey.text == key);
+                lm.email.text = "xiao@ming.cn";
+                lm.CheckMail();
+                waitFor(() => lm.uiRegisterFrame2.activeSelf && lm.registerKeyTxt.text == key);
+                lm.registerPassword.text = lm.registerConfirmPwd.text = "abc123";
+                lm.registerNickName.text = "小明";
+                lm.registerEmailKey.text = server.mailCode("xiao@ming.cn");
+                lm.Register();
+                waitFor(() => lm.uiDefaultFrame.activeSelf);
+                type("loginEmail", "xiao@ming.cn");
+                type("loginPassword", "abc123");
+                MainScene.click("uiDefaultFrame/LoginBtn");
+                waitFor(() => lm.mainSurplusEventTxt.text == "5");
+
+                MainScene.click("NewEventBtn");
+                type("uiTextEventName", "捉迷藏");
+                type("uiTextMainStory", "和小伙伴玩捉迷藏。");
+                MainScene.click("uiDefaultBaseBtn");
+                type("uiDefaultEditor/uiName", "找到了");
+                MainScene.click("uiFunc/uiGroup/uiCreateBtn", 2);
+                foreach (string node in new[] { "选项", "主角", "主属性", "金钱", "增加" }) pick(node);
+                type("ArgsInputField(Clone)/uiInput", "10");
+                MainScene.click("ArgsInputManager(Clone)/uiOkBtn");
+                MainScene.click("uiDefaultEditor/uiOkBtn");
+                MainScene.click("uiSetCondInfoBtn");
+                type("uiTextFrom", "3");
+                type("uiTextTo", "6");
+                MainScene.click("AddTimeRangeBtn");
+                type("uiFromHour", "8");
+                type("uiFromMinute", "0");
+                type("uiToHour", "18");
+                type("uiToMinute", "30");
+                StandIn.pressKey(KeyCode.LeftControl);
+                StandIn.pressKey(KeyCode.S);
+                StandIn.frame();
+                Assert.True(PointerInput.click(StandIn.findActive("SaveBtn")));
+                EventData ed = BinaryData.readData<EventData>(DataPathManager.saveCacheEvent + "1000.ent");
+                Assert.Equal(new object[] { "1000_1", "捉迷藏", "和小伙伴玩捉迷藏。", 3, 6, 8, 18, 30 }, new object[] { ed.id, ed.name, ed.story,
+                    ed.triggerCond.ageRangeList[0].from, ed.triggerCond.ageRangeList[0].to, ed.triggerCond.timeList[0].fromHour, ed.triggerCond.timeList[0].toHour, ed.triggerCond.timeList[0].toMinute });
+                FunctionEntry fe = ed.resultList.Single().funcList.Single();
+                Assert.Equal("找到了 主角/主属性/金钱 增加 10", ed.resultList[0].name + " " + string.Join("/", fe.target.paths) + " " + fe.funcName + " " + fe.argsStr);
+                // The server takes it as the account's first event: a slot is used and the local copy is dropped.
+                waitFor(() => lm.mainSurplusEventTxt.text == "4" && !File.Exists(DataPathManager.saveCacheEvent + "1000.ent"));
+                Assert.Empty(StandIn.exceptions);
+            }
+        }
+        finally { server.stop(); }
+    }
+}

@@ -1,0 +1,31 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SettingsTests
+{
+    // Escape at the title opens the settings; a volume moved and the new-game guide turned off are written to
+    // config.ini when the panel closes, and the next boot reads them back into the game's system settings.
+    [Fact]
+    public void SettingsAreSavedAndAppliedAtNextBoot()
+    {
+        using (new MainScene())
+        {
+            StandIn.pressKey(KeyCode.Escape);
+            StandIn.frame();
+            StandIn.findActive("uiSliderBgm").GetComponent<Slider>().value = 6;
+            MainScene.click("uiToggleGameGuide");
+            MainScene.click("GameSetting(Clone)/BackBtn");
+
+            string dir = Application.persistentDataPath;
+            StandIn.reset();
+            Application.persistentDataPath = dir;
+            StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
+            StandIn.frame();
+            Assert.Equal(0.6f, GameWorldManager.instance.system.audio_BgmVolume);
+            Assert.False(GameWorldManager.instance.system.ui_newGameGuide);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+}
