@@ -6,25 +6,15 @@ using Xunit;
 
 public class EconomyTests
 {
-    static void command(string text)
-    {
-        InputField console = StandIn.findActive("uiCommand").GetComponent<InputField>();
-        console.TypeText(text);
-        console.EndEdit();
-        StandIn.frames(1);
-    }
-
     // A new game with 100 money and the given console commands, moved to the shop scene 1201; then a tap on its
     // goods NAME, which walks the player there and opens the interaction panel.
     static Goods touchInShop(string name, params string[] commands)
     {
-        MainScene.click("uiNewGameBtn", 30);
-        MainScene.click("Page1", 30);
-        MainScene.click("Page2", 30);
-        command("money 100");
+        MainScene.newGame();
+        MainScene.command("money 100", 1);
         foreach (string c in commands)
-            command(c);
-        command("scene 1201");
+            MainScene.command(c, 1);
+        MainScene.command("scene 1201", 1);
         StandIn.frames(300);
         Goods goods = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>().Single(g => g.name == name);
         Vector3 p = Camera.main.WorldToScreenPoint(goods.transform.position);
@@ -108,10 +98,8 @@ public class EconomyTests
     {
         using (new MainScene())
         {
-            MainScene.click("uiNewGameBtn", 30);
-            MainScene.click("Page1", 30);
-            MainScene.click("Page2", 30);
-            command("make 30001");
+            MainScene.newGame();
+            MainScene.command("make 30001", 1);
             StandIn.pressKey(KeyCode.A);
             StandIn.frames(2);
             var viewer = GameItemFormulaViewer.instance;

@@ -16,9 +16,7 @@ public class InteractPanelTests
     {
         using (new MainScene())
         {
-            MainScene.click("uiNewGameBtn", 30);
-            MainScene.click("Page1", 30);
-            MainScene.click("Page2", 30);
+            MainScene.newGame();
             Goods cabinet = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>()
                 .Single(g => g.storeType == Goods.StoreType.Storage);
             Vector3 p = Camera.main.WorldToScreenPoint(cabinet.transform.position);

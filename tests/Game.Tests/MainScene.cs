@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Boots the host's main scene as the game starts, with its saves in a fresh folder that Dispose removes.</summary>
@@ -21,6 +22,23 @@ sealed class MainScene : IDisposable
     public static void click(string name, int frames = 1)
     {
         Assert.True(PointerInput.click(StandIn.findActive(name)), name);
+        StandIn.frames(frames);
+    }
+
+    /// <summary>New Game from the title, then the new-game guide's two pages, which hold game time until clicked.</summary>
+    public static void newGame()
+    {
+        click("uiNewGameBtn", 30);
+        click("Page1", 30);
+        click("Page2", 30);
+    }
+
+    /// <summary>A line typed into the play screen's command console, then the given frames.</summary>
+    public static void command(string text, int frames = 2)
+    {
+        InputField console = StandIn.findActive("uiCommand").GetComponent<InputField>();
+        console.TypeText(text);
+        console.EndEdit();
         StandIn.frames(frames);
     }
 

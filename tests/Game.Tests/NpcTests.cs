@@ -12,13 +12,8 @@ public class NpcTests
     {
         using (new MainScene())
         {
-            MainScene.click("uiNewGameBtn", 30);
-            MainScene.click("Page1", 30);
-            MainScene.click("Page2", 30);
-            InputField console = StandIn.findActive("uiCommand").GetComponent<InputField>();
-            console.TypeText("scene 1201");
-            console.EndEdit();
-            StandIn.frames(10);
+            MainScene.newGame();
+            MainScene.command("scene 1201", 10);
             GameWorldManager world = GameWorldManager.instance;
             Npc npc = world.characterManager.findNpc(1);
             Assert.True(world.gameTime.hour < 8);

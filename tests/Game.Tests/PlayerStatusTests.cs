@@ -6,22 +6,6 @@ using Xunit;
 
 public class PlayerStatusTests
 {
-    static void newGame()
-    {
-        MainScene.click("uiNewGameBtn", 30);
-        MainScene.click("Page1", 30);
-        MainScene.click("Page2", 30);
-    }
-
-    // A line typed into the play screen's command console.
-    static void command(string text)
-    {
-        InputField field = StandIn.findActive("uiCommand").GetComponent<InputField>();
-        field.TypeText(text);
-        field.EndEdit();
-        StandIn.frames(2);
-    }
-
     // A buff added at the console gets a HUD button named after it; holding the button shows its name and
     // description, its one-off effect (体质 -100) holds while it lasts and is undone when it is removed.
     [Fact]
@@ -29,10 +13,10 @@ public class PlayerStatusTests
     {
         using (new MainScene())
         {
-            newGame();
+            MainScene.newGame();
             Player player = GameWorldManager.instance.player;
-            command("体质 500");
-            command("buff 绝症");
+            MainScene.command("体质 500");
+            MainScene.command("buff 绝症");
             Assert.Equal(400, player.info.Constitution.value);
 
             GameObject btn = StandIn.findActive("uiBuffBtnGroup/绝症");
@@ -45,7 +29,7 @@ public class PlayerStatusTests
             EventTriggerListener.Get(btn).OnPointerUp(new PointerEventData(EventSystem.current));
             Assert.False(tips.activeSelf);
 
-            command("buff -绝症");
+            MainScene.command("buff -绝症");
             Assert.Equal(500, player.info.Constitution.value);
             Assert.Null(StandIn.findActive("uiBuffBtnGroup/绝症"));
             Assert.Empty(StandIn.exceptions);
@@ -59,16 +43,16 @@ public class PlayerStatusTests
     {
         using (new MainScene())
         {
-            newGame();
+            MainScene.newGame();
             Player player = GameWorldManager.instance.player;
-            command("obj mvo1");
+            MainScene.command("obj mvo1");
             Assert.Equal("吃饱饭", StandIn.findActive("uiObjectives/ObjectiveItem(Clone)/Title").GetComponent<Text>().text);
             MainScene.click("uiObjectiveBtn");
             Assert.Equal("饱食度大于800", StandIn.findActive("ObjectiveOption(Clone)/uiDesc").GetComponent<Text>().text);
             MainScene.click("uiObjectiveFrame/UiMainFrame/CloseBtn");
 
             double money = player.money;
-            command("饱食度 900");
+            MainScene.command("饱食度 900");
             Assert.Equal(money + 10, player.money);
             Assert.Null(StandIn.findActive("uiObjectives/ObjectiveItem(Clone)"));
             Assert.Equal(1, player.flagData.objectiveFlag["mvo1"]);
@@ -83,8 +67,8 @@ public class PlayerStatusTests
     {
         using (new MainScene())
         {
-            newGame();
-            command("年龄 12");
+            MainScene.newGame();
+            MainScene.command("年龄 12");
             Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
             GameAside aside = Object.FindObjectOfType<GameAside>();
             Assert.IsNotType<GameAsideDeath>(aside);

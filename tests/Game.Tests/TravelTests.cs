@@ -9,13 +9,8 @@ public class TravelTests
     // A new game, then the console's "event <id>": the dialog shows the event's story and one option per result.
     static GameEventUI_Option[] newGameWithEvent()
     {
-        MainScene.click("uiNewGameBtn", 30);
-        MainScene.click("Page1", 30);
-        MainScene.click("Page2", 30);
-        InputField console = StandIn.findActive("uiCommand").GetComponent<InputField>();
-        console.TypeText("event 001-0001-0001");
-        console.EndEdit();
-        StandIn.frames(2);
+        MainScene.newGame();
+        MainScene.command("event 001-0001-0001");
         Assert.Equal("你六岁了，邻居家的哥哥说希望小学就在附近。", StandIn.findActive("uiMain/uiTextStory").GetComponent<Text>().text);
         return StandIn.findActive("uiOptionsGrid").GetComponentsInChildren<GameEventUI_Option>();
     }
@@ -62,13 +57,9 @@ public class TravelTests
     {
         using (new MainScene())
         {
-            MainScene.click("uiNewGameBtn", 30);
-            MainScene.click("Page1", 30);
-            MainScene.click("Page2", 30);
+            MainScene.newGame();
             double charisma = GameWorldManager.instance.player.info.Charisma.value;
-            InputField console = StandIn.findActive("uiCommand").GetComponent<InputField>();
-            console.TypeText("绘画 150");
-            console.EndEdit();
+            MainScene.command("绘画 150", 0);
             StandIn.pressKey(KeyCode.S);
             StandIn.frames(2);
             Assert.Equal("绘画", StandIn.findActive("SkillItem(Clone)/UI_Text_SkillName").GetComponent<Text>().text);
