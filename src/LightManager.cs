@@ -127,7 +127,7 @@ public class LightManager : MonoBehaviour
 
         // Groups every child LightController by groupId and forces it off, so saved state must be
         // applied after this.
-        foreach (LightController lc in GetComponentsInChildren<LightController>())
+        foreach (LightController lc in GetComponentsInChildren<LightController>(true))
         {
             if (!m_lightDict.ContainsKey(lc.groupId))
             {
