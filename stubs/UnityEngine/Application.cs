@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-
     public static class Application
     {
         static string s_persistent;
@@ -24,21 +22,9 @@ namespace UnityEngine
             }
             set { s_persistent = value; }
         }
-        public static string temporaryCachePath { get { string p = Path.Combine(Path.GetTempPath(), "GameStandIn", "cache"); Directory.CreateDirectory(p); return p; } }
-        public static RuntimePlatform platform
-        {
-            get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
-        }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static void Quit() { StandIn.quitRequested = true; }
         public static void OpenURL(string url) { Console.Error.WriteLine("OpenURL: " + url); }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public interface ILogger
     {
@@ -54,27 +40,16 @@ namespace UnityEngine
     {
         static readonly Logger s_logger = new Logger();
         public static ILogger logger { get { return s_logger; } }
-        public static ILogger unityLogger { get { return s_logger; } }
 
         static void write(string kind, object message)
         {
             if (s_logger.logEnabled) Console.Error.WriteLine(kind + (message == null ? "Null" : message.ToString()));
         }
         public static void Log(object message) { write("", message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { write("Error: ", message); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { write("Exception: ", exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public struct Resolution
@@ -88,10 +63,8 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get { return 96f; } }
         public static bool fullScreen { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public static class SystemInfo
@@ -105,8 +78,6 @@ namespace UnityEngine
                 return string.Concat(md5.Select(b => b.ToString("x2")));
             }
         }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
 
     public struct LayerMask
@@ -115,10 +86,6 @@ namespace UnityEngine
         static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "MainLight" };
         public int value { get; set; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] : ""; }
-        public static int GetMask(params string[] names) { return names.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | (1 << i)); }
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
     }
 
     public struct SortingLayer
@@ -126,8 +93,6 @@ namespace UnityEngine
         // The project's sorting layers, bottom to top (ids equal their order here).
         static readonly string[] s_names = { "Default", "System" };
         public int id { get; private set; }
-        public string name { get { return s_names[id]; } }
-        public int value { get { return id; } }
         public static SortingLayer[] layers { get { return s_names.Select((n, i) => new SortingLayer { id = i }).ToArray(); } }
         public static int GetLayerValueFromID(int id) { return id; }
         public static int NameToID(string name) { return Math.Max(0, Array.IndexOf(s_names, name)); }

@@ -47,9 +47,6 @@ namespace UnityEngine
         }
         static int be(byte[] d, int at, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | d[at + i]; return v; }
         public byte[] EncodeToJPG() { return m_bytes != null ? (byte[])m_bytes.Clone() : new byte[0]; }
-        public byte[] EncodeToJPG(int quality) { return EncodeToJPG(); }
-        public byte[] EncodeToPNG() { return EncodeToJPG(); }
-        public void Apply() { }
     }
 
     public enum SpriteMeshType { FullRect, Tight }
@@ -97,7 +94,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public void SetFloat(string n, float value) { m_floats[n] = value; }
-        public float GetFloat(string n) { return m_floats.TryGetValue(n, out float v) ? v : 0f; }
     }
 
     public sealed class AudioClip : Object

@@ -1,4 +1,4 @@
-// Stand-in for Unity: Component, Behaviour and MonoBehaviour (component lookups, enabled, coroutines, Invoke).
+// Stand-in for Unity: Component, Behaviour and MonoBehaviour (component lookups, enabled, coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,25 +18,12 @@ namespace UnityEngine
         public Transform transform { get { return m_gameObject?.m_transform; } }
         public override string name { get { return m_gameObject != null ? m_gameObject.name : base.name; } set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-        public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
-        public void GetComponents<T>(List<T> results) { m_gameObject.GetComponents(results); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_gameObject.GetComponentsInChildren(includeInactive, results); }
-        public void GetComponentsInChildren<T>(List<T> results) { m_gameObject.GetComponentsInChildren(results); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
     }
 
     public class Behaviour : Component
@@ -60,8 +47,6 @@ namespace UnityEngine
         internal bool m_awoken, m_started, m_onEnabled;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -75,7 +60,6 @@ namespace UnityEngine
             co.step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var m = StandIn.findMethod(GetType(), methodName, value == null ? 0 : 1);
@@ -84,23 +68,6 @@ namespace UnityEngine
             if (co != null) co.m_methodName = methodName;
             return co;
         }
-        public void StopCoroutine(Coroutine routine) { routine?.stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in m_coroutines.ToArray()) if (co.m_root == routine) co.stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in m_coroutines.ToArray()) if (co.m_methodName == methodName) co.stop();
-        }
         public void StopAllCoroutines() { foreach (Coroutine co in m_coroutines.ToArray()) co.stop(); }
-
-        public void Invoke(string methodName, float time) { StandIn.invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { StandIn.invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { StandIn.cancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { StandIn.cancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return StandIn.isInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -14,10 +14,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
@@ -31,7 +27,6 @@ namespace UnityEngine
                 return s_cameras.FirstOrDefault(c => c.enabled && c.gameObject != null && !c.gameObject.m_asset && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
             }
         }
-        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 
         // Half the view's height and width at distance z in world units.
         Vector2 halfView(float z)
@@ -51,8 +46,6 @@ namespace UnityEngine
             Vector2 half = halfView(local.z);
             return new Vector3((local.x / half.x + 1f) / 2f * pixelWidth, (local.y / half.y + 1f) / 2f * pixelHeight, local.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
-        public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z)); }
         public Ray ScreenPointToRay(Vector3 p)
         {
             if (orthographic) return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
@@ -75,7 +68,6 @@ namespace UnityEngine
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get { return SortingLayer.IDToName(sortingLayerID); } set { sortingLayerID = SortingLayer.NameToID(value); } }
         public int sortingOrder { get; set; }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -83,8 +75,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public override Bounds bounds
         {
             get
@@ -100,22 +90,13 @@ namespace UnityEngine
     public sealed class LineRenderer : Renderer
     {
         Vector3[] m_positions = new Vector3[2];
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public bool useWorldSpace { get; set; } = true;
         public int positionCount { get { return m_positions.Length; } set { Array.Resize(ref m_positions, value); } }
-        public void SetVertexCount(int count) { positionCount = count; }
         public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_positions[index]; }
     }
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public virtual Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); } }
         public virtual bool OverlapPoint(Vector2 point) { return false; }
     }
 
@@ -128,14 +109,6 @@ namespace UnityEngine
             Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
             return Math.Abs(local.x - offset.x) <= size.x / 2f + 1e-5f && Math.Abs(local.y - offset.y) <= size.y / 2f + 1e-5f;
         }
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(offset), new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0));
-            }
-        }
     }
 
     public struct RaycastHit2D
@@ -145,7 +118,6 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public float distance { get; set; }
         public float fraction { get; set; }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
@@ -161,7 +133,6 @@ namespace UnityEngine
 
         // Every enabled 2D collider that the ray passes through, nearest first (the ray meets each collider's z plane).
         public static RaycastHit2D[] GetRayIntersectionAll(Ray ray) { return GetRayIntersectionAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance) { return GetRayIntersectionAll(ray, distance, DefaultRaycastLayers); }
         public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance, int layerMask)
         {
             var hits = new List<RaycastHit2D>();
@@ -175,9 +146,6 @@ namespace UnityEngine
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
-        public static RaycastHit2D GetRayIntersection(Ray ray) { return GetRayIntersectionAll(ray).FirstOrDefault(); }
-        public static Collider2D OverlapPoint(Vector2 point) { return colliders(DefaultRaycastLayers).FirstOrDefault(c => c.OverlapPoint(point)); }
-        public static Collider2D[] OverlapPointAll(Vector2 point) { return colliders(DefaultRaycastLayers).Where(c => c.OverlapPoint(point)).ToArray(); }
     }
 
     public sealed class Animator : Behaviour
@@ -185,32 +153,18 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
         /// <summary>The name of the state last played (the stand-in has no controller).</summary>
         public string currentState { get; private set; } = "";
-        public float speed { get; set; } = 1f;
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
         public void PlayInFixedTime(string stateName) { Play(stateName); }
-        public void PlayInFixedTime(string stateName, int layer) { Play(stateName); }
-        public void PlayInFixedTime(string stateName, int layer, float fixedTime) { Play(stateName); }
-        public void SetTrigger(string n) { m_params[n] = true; }
-        public void ResetTrigger(string n) { m_params.Remove(n); }
-        public void SetBool(string n, bool v) { m_params[n] = v; }
-        public bool GetBool(string n) { return m_params.TryGetValue(n, out object v) && v is bool b && b; }
-        public void SetInteger(string n, int v) { m_params[n] = v; }
-        public int GetInteger(string n) { return m_params.TryGetValue(n, out object v) && v is int i ? i : 0; }
-        public void SetFloat(string n, float v) { m_params[n] = v; }
-        public float GetFloat(string n) { return m_params.TryGetValue(n, out object v) && v is float f ? f : 0f; }
     }
 
     public sealed class AnimationClip : Object
     {
-        public float length { get; set; } = 1f;
     }
 
     public sealed class AnimationState
     {
         public AnimationClip clip { get; internal set; }
-        public string name { get { return clip.name; } }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public bool enabled { get; set; }
@@ -226,8 +180,6 @@ namespace UnityEngine
             get { if (m_clip == null) { m_clip = new AnimationClip { name = name }; } return m_clip; }
             set { m_clip = value; }
         }
-        public bool playAutomatically { get; set; } = true;
-        public bool isPlaying { get { return m_states.Values.Any(s => s.enabled); } }
         public AnimationState this[string n]
         {
             get
@@ -240,7 +192,6 @@ namespace UnityEngine
                 return s;
             }
         }
-        public bool Play() { return Play(clip.name); }
         public bool Play(string n)
         {
             AnimationState s = this[n];
@@ -249,7 +200,6 @@ namespace UnityEngine
             s.enabled = true; s.time = 0f;
             return true;
         }
-        public void Stop() { foreach (AnimationState s in m_states.Values) s.enabled = false; }
         public IEnumerator GetEnumerator() { return m_states.Values.ToList().GetEnumerator(); }
     }
 
@@ -258,9 +208,6 @@ namespace UnityEngine
     public sealed class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public Color color { get; set; } = Color.white;
-        public LightType type { get; set; } = LightType.Point;
     }
 
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
@@ -272,17 +219,10 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public AudioRolloffMode rolloffMode { get; set; }
         // A clip plays for its length (a looped one until stopped).
         public bool isPlaying { get { return m_playing && clip != null && isActiveAndEnabled && (loop || Time.time - m_start < clip.length); } }
         public void Play() { m_playing = clip != null; m_start = Time.time; }
         public void Stop() { m_playing = false; }
-        public void Pause() { m_playing = false; }
-        public void UnPause() { m_playing = clip != null; }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
     }
 }

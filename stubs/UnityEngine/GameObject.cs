@@ -32,7 +32,6 @@ namespace UnityEngine
         {
             get { return m_activeSelf && !m_destroyed && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool isStatic { get; set; }
 
         internal void setActiveRaw(bool value) { m_activeSelf = value; }
         public void SetActive(bool value)
@@ -133,19 +132,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { foreach (Component c in m_components.ToArray()) StandIn.send(c, methodName); }
 
-        // An active object by name, or by path ("a/b", "/root/a") when the name holds '/'.
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in StandIn.allObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (!name.Contains("/") ? go.name == name
-                    : name.StartsWith("/") ? "/" + StandIn.pathOf(go) == name : ("/" + StandIn.pathOf(go)).EndsWith("/" + name)) return go;
-            }
-            return null;
-        }
         public static GameObject FindWithTag(string tag) { return StandIn.allObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return StandIn.allObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 }

@@ -8,11 +8,9 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get { return StandIn.frameTime * timeScale; } }
-        public static float unscaledDeltaTime { get { return StandIn.frameTime; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void advance(float step)
@@ -41,7 +39,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
     }
@@ -52,25 +49,16 @@ namespace UnityEngine
         static readonly List<Touch> s_touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool anyKey { get { return s_held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_down.Count > 0; } }
 
         public static bool GetKey(KeyCode k) { return s_held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return s_down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return s_up.Contains(k); }
-        public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
         public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonUp(int b) { return GetKeyUp(KeyCode.Mouse0 + b); }
         // The default input manager's virtual buttons that the host can press.
         public static bool GetButtonDown(string button) { return button == "Cancel" ? GetKeyDown(KeyCode.Escape) : button == "Submit" ? GetKeyDown(KeyCode.Return) : false; }
-        public static bool GetButtonUp(string button) { return button == "Cancel" ? GetKeyUp(KeyCode.Escape) : button == "Submit" ? GetKeyUp(KeyCode.Return) : false; }
-        public static bool GetButton(string button) { return button == "Cancel" ? GetKey(KeyCode.Escape) : button == "Submit" ? GetKey(KeyCode.Return) : false; }
 
         public static int touchCount { get { return s_touches.Count; } }
         public static Touch GetTouch(int index) { return s_touches[index]; }
-        public static Touch[] touches { get { return s_touches.ToArray(); } }
 
         // Host feed: a key goes down for the next frame and comes up the frame after.
         internal static void press(KeyCode k) { s_down.Add(k); s_held.Add(k); }

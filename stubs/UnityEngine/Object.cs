@@ -14,8 +14,6 @@ namespace UnityEngine
         readonly int m_id = ++s_nextId;
 
         public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_id; }
 
         internal virtual bool isAlive { get { return !m_destroyed; } }
 
@@ -33,7 +31,6 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.clone(original, null, false, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Cloner.clone(original, parent, worldPositionStays, null);
@@ -42,16 +39,7 @@ namespace UnityEngine
         {
             return (T)Cloner.clone(original, null, false, Tuple.Create(position, rotation));
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.clone(original, parent, false, Tuple.Create(position, rotation));
-        }
         public static Object Instantiate(Object original) { return Cloner.clone(original, null, false, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.clone(original, parent, false, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.clone(original, null, false, Tuple.Create(position, rotation));
-        }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
@@ -61,14 +49,10 @@ namespace UnityEngine
             else { obj.m_destroyPending = true; StandIn.destroyAtEndOfFrame(obj); }
         }
         [Obsolete("use Object.Destroy")] public static void DestroyObject(Object obj) { Destroy(obj); }
-        [Obsolete("use Object.Destroy")] public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { if (!dead(obj)) StandIn.destroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();

@@ -69,7 +69,6 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone { get { return m_done; } }
-        public float progress { get { return m_done ? 1f : 0f; } }
         public override bool keepWaiting { get { return !m_done; } }
         public string error { get { return m_done ? m_error : null; } }
         public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
@@ -106,8 +105,6 @@ namespace UnityEngine
         HttpContent m_content;
 
         public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); m_content = null; }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
@@ -132,11 +129,6 @@ namespace UnityEngine
                 }
                 return m_content = mp;
             }
-        }
-        public byte[] data { get { return content.ReadAsByteArrayAsync().Result; } }
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", content.Headers.ContentType.ToString() } }; }
         }
     }
 }

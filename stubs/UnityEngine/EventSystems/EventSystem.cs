@@ -20,8 +20,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject { get { return m_selected; } }
-
         public void SetSelectedGameObject(GameObject selected) { m_selected = selected; }
 
         /// <summary>UI objects are reached only through PointerInput, so a pointer is on the UI while PointerInput

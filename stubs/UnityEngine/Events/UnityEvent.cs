@@ -43,14 +43,12 @@ namespace UnityEngine.Events
 
         protected void add(Delegate d) { if (d != null) calls.Add(d); }
         protected void remove(Delegate d) { calls.Remove(d); }
-        public void RemoveAllListeners() { calls.Clear(); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { add(call); }
-        public void RemoveListener(UnityAction call) { remove(call); }
         public void Invoke()
         {
             invokePersistent();
@@ -62,7 +60,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { add(call); }
-        public void RemoveListener(UnityAction<T0> call) { remove(call); }
         public void Invoke(T0 arg0)
         {
             invokePersistent(arg0);
