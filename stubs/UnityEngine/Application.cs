@@ -63,7 +63,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static bool fullScreen { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
     }
 
@@ -84,7 +83,6 @@ namespace UnityEngine
     {
         // Unity's built-in layers, then the project's own layer (user layers start at 8).
         static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "MainLight" };
-        public int value { get; set; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_names, layerName); }
     }
 

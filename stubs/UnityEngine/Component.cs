@@ -60,14 +60,6 @@ namespace UnityEngine
             co.step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = StandIn.findMethod(GetType(), methodName, value == null ? 0 : 1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var co = StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
-            if (co != null) co.m_methodName = methodName;
-            return co;
-        }
         public void StopAllCoroutines() { foreach (Coroutine co in m_coroutines.ToArray()) co.stop(); }
     }
 }

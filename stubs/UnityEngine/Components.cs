@@ -90,7 +90,6 @@ namespace UnityEngine
     public sealed class LineRenderer : Renderer
     {
         Vector3[] m_positions = new Vector3[2];
-        public int positionCount { get { return m_positions.Length; } set { Array.Resize(ref m_positions, value); } }
         public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
     }
 
@@ -122,7 +121,6 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int AllLayers = -1;
         public const int DefaultRaycastLayers = ~(1 << 2);
 
         static IEnumerable<Collider2D> colliders(int layerMask)
@@ -150,7 +148,6 @@ namespace UnityEngine
 
     public sealed class Animator : Behaviour
     {
-        readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
         /// <summary>The name of the state last played (the stand-in has no controller).</summary>
         public string currentState { get; private set; } = "";
         public void Play(string stateName) { Play(stateName, -1, 0f); }
@@ -166,8 +163,6 @@ namespace UnityEngine
     {
         public AnimationClip clip { get; internal set; }
         public float speed { get; set; } = 1f;
-        public float time { get; set; }
-        public bool enabled { get; set; }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
@@ -192,18 +187,8 @@ namespace UnityEngine
                 return s;
             }
         }
-        public bool Play(string n)
-        {
-            AnimationState s = this[n];
-            if (s == null) return false;
-            foreach (AnimationState o in m_states.Values) o.enabled = false;
-            s.enabled = true; s.time = 0f;
-            return true;
-        }
         public IEnumerator GetEnumerator() { return m_states.Values.ToList().GetEnumerator(); }
     }
-
-    public enum LightType { Spot, Directional, Point, Area }
 
     public sealed class Light : Behaviour
     {

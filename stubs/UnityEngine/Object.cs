@@ -30,16 +30,12 @@ namespace UnityEngine
         public override int GetHashCode() { return m_id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.clone(original, null, false, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.clone(original, parent, worldPositionStays, null);
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.clone(original, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Cloner.clone(original, null, false, Tuple.Create(position, rotation));
+            return (T)Cloner.clone(original, Tuple.Create(position, rotation));
         }
-        public static Object Instantiate(Object original) { return Cloner.clone(original, null, false, null); }
+        public static Object Instantiate(Object original) { return Cloner.clone(original, null); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
@@ -66,7 +62,4 @@ namespace UnityEngine
             return found.ToArray();
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

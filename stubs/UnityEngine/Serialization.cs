@@ -135,7 +135,7 @@ namespace UnityEngine
         static readonly Assembly s_engine = typeof(Object).Assembly;
         static readonly object NotCopied = new object();
 
-        internal static Object clone(Object original, Transform parent, bool worldStays, Tuple<Vector3, Quaternion> posRot)
+        internal static Object clone(Object original, Tuple<Vector3, Quaternion> posRot)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
@@ -150,18 +150,10 @@ namespace UnityEngine
                 root.name = srcRoot.name + "(Clone)";
                 foreach (var kv in map.ToList())
                     if (kv.Key is Component sc) copyFields(sc, (Component)kv.Value, map);
-                if (posRot != null)
-                {
-                    root.transform.SetParent(parent, false);
-                    root.transform.position = posRot.Item1;
-                    root.transform.rotation = posRot.Item2;
-                }
-                else
-                {
-                    // Without a parent, or keeping world space, the clone stands where the original stands in the world.
-                    if (parent == null || worldStays) { root.transform.position = srcRoot.transform.position; root.transform.rotation = srcRoot.transform.rotation; }
-                    root.transform.SetParent(parent, worldStays || parent == null);
-                }
+                // A root clone stands at the given place, else where the original stands in the world.
+                root.transform.SetParent(null, false);
+                root.transform.position = posRot != null ? posRot.Item1 : srcRoot.transform.position;
+                root.transform.rotation = posRot != null ? posRot.Item2 : srcRoot.transform.rotation;
             }
             finally { StandIn.endLoading(); }
             foreach (Object o in map.Values) if (o is Component c && !(c is Transform)) Serialization.fillNulls(c, false);

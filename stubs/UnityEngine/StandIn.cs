@@ -17,10 +17,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly List<KeyValuePair<Object, float>> s_timedDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly List<Invocation> s_invokes = new List<Invocation>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
-
-        class Invocation { public MonoBehaviour target; public string method; public float due, repeat; }
 
         /// <summary>The checkout root: the folder holding Game.csproj above the program or the working folder.</summary>
         public static string projectRoot
@@ -39,7 +36,7 @@ namespace UnityEngine
         public static float frameTime { get; set; } = 1f / 30f;
         /// <summary>Set by Application.Quit().</summary>
         public static bool quitRequested { get; set; }
-        /// <summary>Exceptions thrown out of messages, coroutines and invokes (Unity logs them and goes on).</summary>
+        /// <summary>Exceptions thrown out of messages and coroutines (Unity logs them and goes on).</summary>
         public static readonly List<Exception> exceptions = new List<Exception>();
         static Dictionary<FieldInfo, object[]> s_staticTables;
 
@@ -51,7 +48,7 @@ namespace UnityEngine
         public static void reset()
         {
             foreach (GameObject go in s_roots.ToArray()) destroyNow(go);
-            s_roots.Clear(); s_behaviours.Clear(); s_destroyQueue.Clear(); s_timedDestroy.Clear(); s_invokes.Clear();
+            s_roots.Clear(); s_behaviours.Clear(); s_destroyQueue.Clear(); s_timedDestroy.Clear();
             exceptions.Clear();
             quitRequested = false;
             Time.reset();
@@ -118,7 +115,7 @@ namespace UnityEngine
 
         public static void frames(int n) { for (int i = 0; i < n; i++) frame(); }
 
-        /// <summary>One frame: Start, Update, invokes, coroutines, LateUpdate, OnGUI, end-of-frame coroutines and Destroy, then time and input advance.</summary>
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines and Destroy, then time and input advance.</summary>
         public static void frame()
         {
             s_frame++;
@@ -127,13 +124,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in live())
                 if (mb.m_onEnabled && !mb.m_started) { mb.m_started = true; send(mb, "Start"); }
             foreach (MonoBehaviour mb in live()) if (mb.m_onEnabled && mb.m_started) send(mb, "Update");
-            foreach (Invocation inv in s_invokes.ToArray())
-            {
-                if (Time.time < inv.due - 1e-5f || !s_invokes.Contains(inv)) continue;
-                if (!inv.target.isAlive) { s_invokes.Remove(inv); continue; }
-                if (inv.repeat > 0f) inv.due += inv.repeat; else s_invokes.Remove(inv);
-                send(inv.target, inv.method);
-            }
             foreach (MonoBehaviour mb in live()) foreach (Coroutine co in mb.m_coroutines.ToArray()) co.resume(false);
             foreach (MonoBehaviour mb in live()) if (mb.m_onEnabled && mb.m_started) send(mb, "LateUpdate");
             foreach (MonoBehaviour mb in live()) if (mb.m_onEnabled) send(mb, "OnGUI");
@@ -227,17 +217,6 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in g.m_components.OfType<MonoBehaviour>().ToList()) refresh(mb);
         }
 
-        // ---- invoke ----
-        internal static void invoke(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            s_invokes.Add(new Invocation { target = mb, method = method, due = Time.time + time, repeat = repeat });
-        }
-        internal static void cancelInvoke(MonoBehaviour mb, string method)
-        {
-            s_invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method));
-        }
-        internal static bool isInvoking(MonoBehaviour mb, string method) { return s_invokes.Any(i => i.target == mb && i.method == method); }
-
         // ---- destroy ----
         internal static void destroyAtEndOfFrame(Object o) { if (!s_destroyQueue.Contains(o)) s_destroyQueue.Add(o); }
         internal static void destroyLater(Object o, float when) { s_timedDestroy.Add(new KeyValuePair<Object, float>(o, when)); }
@@ -256,7 +235,7 @@ namespace UnityEngine
                         if (mb.m_awoken) send(mb, "OnDestroy");
                 foreach (GameObject g in tree)
                 {
-                    foreach (Component c in g.m_components) { c.m_destroyed = true; if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); cancelInvoke(mb, null); } }
+                    foreach (Component c in g.m_components) { c.m_destroyed = true; if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); } }
                     g.m_destroyed = true;
                 }
                 go.transform.m_parent?.m_children.Remove(go.transform);
@@ -271,7 +250,6 @@ namespace UnityEngine
                     if (mb.m_onEnabled) { mb.m_onEnabled = false; send(mb, "OnDisable"); }
                     if (mb.m_awoken) send(mb, "OnDestroy");
                     mb.StopAllCoroutines();
-                    cancelInvoke(mb, null);
                 }
                 c.m_destroyed = true;
                 c.gameObject?.m_components.Remove(c);

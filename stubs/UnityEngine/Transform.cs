@@ -106,8 +106,6 @@ namespace UnityEngine
             Vector3 r = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
             return new Vector3(div(r.x, m_localScale.x), div(r.y, m_localScale.y), div(r.z, m_localScale.z));
         }
-        public void Translate(Vector3 d) { m_localPosition += m_localRotation * d; }
-        public void Rotate(Vector3 euler) { m_localRotation = m_localRotation * Quaternion.Euler(euler); }
 
         internal void copyLocal(Transform from)
         {
@@ -117,8 +115,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);

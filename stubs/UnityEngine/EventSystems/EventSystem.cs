@@ -1,4 +1,4 @@
-// Stand-in for Unity UI: EventSystem (the current one, the selected object, whether a pointer is on the UI).
+// Stand-in for Unity UI: EventSystem (the current one, a selection that nothing reads, whether a pointer is on the UI).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
         private static EventSystem s_current;
         /// <summary>Pointers pressed on a UI object by PointerInput and not yet released.</summary>
         internal readonly HashSet<int> m_pressedPointers = new HashSet<int>();
-        private GameObject m_selected;
 
         /// <summary>The enabled event system; as in a Unity scene with a canvas, one is there when the UI needs it.</summary>
         public static EventSystem current
@@ -20,7 +19,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public void SetSelectedGameObject(GameObject selected) { m_selected = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
 
         /// <summary>UI objects are reached only through PointerInput, so a pointer is on the UI while PointerInput
         /// holds it down there; touches and the mouse from Input are on the world.</summary>

@@ -42,7 +42,6 @@ namespace UnityEngine.Events
         protected List<Delegate> calls { get { return m_calls ?? (m_calls = new List<Delegate>()); } }
 
         protected void add(Delegate d) { if (d != null) calls.Add(d); }
-        protected void remove(Delegate d) { calls.Remove(d); }
     }
 
     [Serializable]
