@@ -784,7 +784,7 @@ public class GameScene : MonoBehaviour, GameLogic.ILogicObject, IGoodsPackOwner
             //生成所有Storage类的物品收纳
             foreach (Goods goods in m_goods)
             {
-                // Only NONE and Storage store types receive their initial items on a new game. The
+                // Only Null and Storage store types receive their initial items on a new game. The
                 // other store types start empty.
                 if (goods.storeType == Goods.StoreType.Null || goods.storeType == Goods.StoreType.Storage)
                 {
