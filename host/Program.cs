@@ -46,7 +46,8 @@ static class Program
             case "frames": StandIn.frames(int.Parse(arg)); return;
             case "wait": // in real time, so that replies from the network come in meanwhile
                 var clock = System.Diagnostics.Stopwatch.StartNew();
-                for (int i = 1; i <= (int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / StandIn.frameTime); i++)
+                int count = (int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / StandIn.frameTime);
+                for (int i = 1; i <= count; i++)
                 {
                     StandIn.frame();
                     System.Threading.Thread.Sleep(Math.Max(0, (int)(i * StandIn.frameTime * 1000 - clock.ElapsedMilliseconds)));

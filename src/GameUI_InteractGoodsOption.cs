@@ -153,7 +153,7 @@ public class GameUI_InteractGoodsOption : GameUI_InteractOption {
 
         // 列举功能的特性
         m_haveMakeAct = GameWorld.Player.haveMakeAct(m_goods);
-        // Trash and Nothing store types count as having no store, so the item tab and switch stay
+        // Trash and Null store types count as having no store, so the item tab and switch stay
         // unavailable for them.
         m_haveStore = m_goods.storeType != Goods.StoreType.Null && m_goods.storeType != Goods.StoreType.Trash;
 

@@ -97,9 +97,9 @@ public class Map
         }
         foreach (Path path in m_paths)
         {
-            Vector2 cross;
-            if (_crossPoint(a, b, path.nodeA.position, path.nodeB.position, out cross))
-                points.Add(cross);
+            Vector2[] cross;
+            if (Func.isTwoLineIntersect(a, b, path.nodeA.position, path.nodeB.position, out cross) == Func.CrossType.CROSS)
+                points.Add(cross[0]);
         }
         Vector2 dir = b - a;
         points.Sort((p, q) => ((p.x - a.x) * dir.x + (p.y - a.y) * dir.y).CompareTo((q.x - a.x) * dir.x + (q.y - a.y) * dir.y));
@@ -315,22 +315,5 @@ public class Map
         float len2 = ab.x * ab.x + ab.y * ab.y;
         float t = len2 == 0 ? 0 : Mathf.Clamp01(((p.x - a.x) * ab.x + (p.y - a.y) * ab.y) / len2);
         return (a + ab * t - p).magnitude;
-    }
-
-    // Crossing strictly inside both segments; touching ends are found as points near a segment.
-    static bool _crossPoint(Vector2 a, Vector2 b, Vector2 c, Vector2 d, out Vector2 cross)
-    {
-        Vector2 r = b - a;
-        Vector2 s = d - c;
-        float denom = r.x * s.y - r.y * s.x;
-        cross = a;
-        if (denom == 0)
-            return false;
-        float t = ((c.x - a.x) * s.y - (c.y - a.y) * s.x) / denom;
-        float u = ((c.x - a.x) * r.y - (c.y - a.y) * r.x) / denom;
-        if (t <= 0 || t >= 1 || u <= 0 || u >= 1)
-            return false;
-        cross = a + r * t;
-        return true;
     }
 }
