@@ -77,7 +77,7 @@ namespace UnityEngine
                 return t;
             }
             Component c = createComponent(type);
-            if (!StandIn.loading) StandIn.applySerializationRules(c, false);
+            if (!StandIn.loading) Serialization.fillNulls(c, false);
             if (c is MonoBehaviour mb) StandIn.refresh(mb);
             return c;
         }

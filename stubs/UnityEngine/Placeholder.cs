@@ -204,7 +204,7 @@ namespace UnityEngine
 
         static object parse(string v, Type t, GameObject at, List<GameObject> roots)
         {
-            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+            if (t.IsArray || Serialization.isList(t))
             {
                 Type el = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
                 bool composite = el == typeof(Vector2) || el == typeof(Vector3) || el == typeof(Color);

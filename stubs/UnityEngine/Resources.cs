@@ -37,13 +37,15 @@ namespace UnityEngine
                 return s_index;
             }
         }
-        internal static void clearCache() { s_index = null; s_cache.Clear(); }
+        // The files under Resources do not change while the program runs: only the loaded objects start over.
+        internal static void clearCache() { s_cache.Clear(); }
+        static string keyOf(string path) { return path.Replace('\\', '/').Trim('/').ToLowerInvariant(); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
-            if (!index.TryGetValue(path.Replace('\\', '/').Trim('/').ToLowerInvariant(), out List<string> files)) return null;
+            if (!index.TryGetValue(keyOf(path), out List<string> files)) return null;
             foreach (string f in files.OrderBy(f => !f.EndsWith(".prefab")))
             {
                 Object o = loadFile(f, type);
@@ -55,7 +57,7 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type type)
         {
-            string key = path.Replace('\\', '/').Trim('/').ToLowerInvariant();
+            string key = keyOf(path);
             return index.Where(kv => key.Length == 0 || kv.Key == key || kv.Key.StartsWith(key + "/"))
                 .SelectMany(kv => kv.Value).Select(f => loadFile(f, type)).Where(o => o != null).ToArray();
         }

@@ -10,8 +10,8 @@ namespace UnityEngine
 {
     internal static class Serialization
     {
-        const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        static readonly Assembly s_engine = typeof(Object).Assembly;
+        internal const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        internal static readonly Assembly s_engine = typeof(Object).Assembly;
 
 #pragma warning disable SYSLIB0050 // FieldAttributes.NotSerialized is how [NonSerialized] shows
         internal static bool isSerializedField(FieldInfo f)
@@ -31,7 +31,7 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System"));
         }
         static bool isElement(Type t) { return !t.IsArray && !isList(t) && isSerializableType(t); }
-        static bool isList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
+        internal static bool isList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
         static bool isPlainClass(Type t) { return t.IsClass && t != typeof(string) && !t.IsArray && !isList(t) && !typeof(Object).IsAssignableFrom(t); }
 
         // Serialized fields of a script or [Serializable] class, base classes included, down to the engine's own bases.
@@ -131,8 +131,6 @@ namespace UnityEngine
 
     internal static class Cloner
     {
-        const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        static readonly Assembly s_engine = typeof(Object).Assembly;
         static readonly object NotCopied = new object();
 
         internal static Object clone(Object original, Tuple<Vector3, Quaternion> posRot)
@@ -190,8 +188,8 @@ namespace UnityEngine
             if (src is Behaviour b) ((Behaviour)dst).enabled = b.enabled;
             for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform) && t != typeof(RectTransform); t = t.BaseType)
             {
-                bool engine = t.Assembly == s_engine;
-                foreach (FieldInfo f in t.GetFields(Declared))
+                bool engine = t.Assembly == Serialization.s_engine;
+                foreach (FieldInfo f in t.GetFields(Serialization.Declared))
                 {
                     if (f.IsStatic || f.IsLiteral) continue;
                     if (!engine && !Serialization.isSerializedField(f)) continue;
@@ -221,7 +219,7 @@ namespace UnityEngine
                 for (int i = 0; i < a.Length; i++) { object e = copyValue(a.GetValue(i), map, depth + 1); r.SetValue(e == NotCopied ? null : e, i); }
                 return r;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serialization.isList(t))
             {
                 if (!Serialization.isSerializableType(t.GetGenericArguments()[0])) return NotCopied;
                 var r = (IList)Activator.CreateInstance(t);

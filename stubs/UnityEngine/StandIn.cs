@@ -39,6 +39,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown out of messages and coroutines (Unity logs them and goes on).</summary>
         public static readonly List<Exception> exceptions = new List<Exception>();
         static Dictionary<FieldInfo, object[]> s_staticTables;
+        static readonly List<FieldInfo> s_singletons = new List<FieldInfo>();
 
         internal static bool loading { get { return s_loading > 0; } }
         internal static void beginLoading() { s_loading++; }
@@ -56,26 +57,30 @@ namespace UnityEngine
             Resources.clearCache();
             // Unity reloads the scripts' domain when play starts again: the game's singletons start over, and its static
             // tables (dictionaries, lists) hold again what their initializers put in them (kept from the first reset).
-            bool first = s_staticTables == null;
-            if (first) s_staticTables = new Dictionary<FieldInfo, object[]>();
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game"))
-                foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters))
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) { f.SetValue(null, null); continue; }
-                        if (f.IsLiteral || !typeof(ICollection).IsAssignableFrom(f.FieldType)) continue;
-                        var c = f.GetValue(null) as ICollection;
-                        if (first && c != null)
+            if (s_staticTables == null)
+            {
+                s_staticTables = new Dictionary<FieldInfo, object[]>();
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game"))
+                    foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters))
+                        foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
-                            var l = new List<object>();
-                            if (c is IDictionary) foreach (DictionaryEntry e in (IDictionary)c) l.Add(e); else foreach (object o in c) l.Add(o);
-                            s_staticTables[f] = l.ToArray();
+                            if (f.IsLiteral) continue;
+                            if (f.FieldType == t && !f.IsInitOnly) s_singletons.Add(f);
+                            else if (typeof(ICollection).IsAssignableFrom(f.FieldType) && f.GetValue(null) is ICollection c)
+                            {
+                                var l = new List<object>();
+                                if (c is IDictionary d) foreach (DictionaryEntry e in d) l.Add(e); else foreach (object o in c) l.Add(o);
+                                s_staticTables[f] = l.ToArray();
+                            }
                         }
-                        object[] items;
-                        if (first || c == null || !s_staticTables.TryGetValue(f, out items)) continue;
-                        if (c is IDictionary) { ((IDictionary)c).Clear(); foreach (DictionaryEntry e in items) ((IDictionary)c)[e.Key] = e.Value; }
-                        else if (c is IList && !(c is Array)) { ((IList)c).Clear(); foreach (object o in items) ((IList)c).Add(o); }
-                    }
+            }
+            foreach (FieldInfo f in s_singletons) f.SetValue(null, null);
+            foreach (var kv in s_staticTables)
+            {
+                object c = kv.Key.GetValue(null);
+                if (c is IDictionary d) { d.Clear(); foreach (DictionaryEntry e in kv.Value) d[e.Key] = e.Value; }
+                else if (c is IList l && !(c is Array)) { l.Clear(); foreach (object o in kv.Value) l.Add(o); }
+            }
         }
 
         /// <summary>Builds objects from placeholder text as scene objects: all are made and wired first, then Awake/OnEnable.</summary>
@@ -255,12 +260,6 @@ namespace UnityEngine
                 c.gameObject?.m_components.Remove(c);
             }
             else o.m_destroyed = true;
-        }
-
-        // ---- serialization rules ----
-        internal static void applySerializationRules(Component c, bool fillReferences)
-        {
-            Serialization.fillNulls(c, fillReferences);
         }
     }
 }

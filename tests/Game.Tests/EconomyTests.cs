@@ -17,9 +17,7 @@ public class EconomyTests
         MainScene.command("scene 1201", 1);
         StandIn.frames(300);
         Goods goods = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>().Single(g => g.name == name);
-        Vector3 p = Camera.main.WorldToScreenPoint(goods.transform.position);
-        StandIn.touch(new Vector2(p.x, p.y));
-        StandIn.frames(200);
+        MainScene.tap(goods, 200);
         return goods;
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -10,12 +9,6 @@ using Xunit;
 
 public class EditorTests
 {
-    static void waitFor(Func<bool> done)
-    {
-        for (int i = 0; i < 500 && !done(); i++) { StandIn.frame(); Thread.Sleep(10); }
-        Assert.True(done(), string.Join("\n", StandIn.exceptions));
-    }
-
     static void type(string name, string text) { StandIn.findActive(name).GetComponent<InputField>().TypeText(text); StandIn.frame(); }
 
     // The active picker button (node, method) whose label reads TEXT.
@@ -41,23 +34,11 @@ public class EditorTests
             {
                 LoginManager lm = LoginManager.instance;
                 MainScene.click("uiCommunityBtn");
-                lm.orderNum.text = "20240101";
-                lm.phoneNum.text = "13800000000";
-                string key = server.markPaid("20240101", "13800000000");
-                lm.GetInvite();
-                waitFor(() => lm.inviteKey.text == key);
-                lm.email.text = "xiao@ming.cn";
-                lm.CheckMail();
-                waitFor(() => lm.uiRegisterFrame2.activeSelf && lm.registerKeyTxt.text == key);
-                lm.registerPassword.text = lm.registerConfirmPwd.text = "abc123";
-                lm.registerNickName.text = "小明";
-                lm.registerEmailKey.text = server.mailCode("xiao@ming.cn");
-                lm.Register();
-                waitFor(() => lm.uiDefaultFrame.activeSelf);
+                CommunityTests.register(lm, server);
                 type("loginEmail", "xiao@ming.cn");
                 type("loginPassword", "abc123");
                 MainScene.click("uiDefaultFrame/LoginBtn");
-                waitFor(() => lm.mainSurplusEventTxt.text == "5");
+                MainScene.waitFor(() => lm.mainSurplusEventTxt.text == "5");
 
                 MainScene.click("NewEventBtn");
                 type("uiTextEventName", "捉迷藏");
@@ -87,7 +68,7 @@ public class EditorTests
                 FunctionEntry fe = ed.resultList.Single().funcList.Single();
                 Assert.Equal("找到了 主角/主属性/金钱 增加 10", ed.resultList[0].name + " " + string.Join("/", fe.target.paths) + " " + fe.funcName + " " + fe.argsStr);
                 // The server takes it as the account's first event: a slot is used and the local copy is dropped.
-                waitFor(() => lm.mainSurplusEventTxt.text == "4" && !File.Exists(DataPathManager.saveCacheEvent + "1000.ent"));
+                MainScene.waitFor(() => lm.mainSurplusEventTxt.text == "4" && !File.Exists(DataPathManager.saveCacheEvent + "1000.ent"));
                 Assert.Empty(StandIn.exceptions);
             }
         }

@@ -19,9 +19,7 @@ public class InteractPanelTests
             MainScene.newGame();
             Goods cabinet = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>()
                 .Single(g => g.storeType == Goods.StoreType.Storage);
-            Vector3 p = Camera.main.WorldToScreenPoint(cabinet.transform.position);
-            StandIn.touch(new Vector2(p.x, p.y));
-            StandIn.frames(150);
+            MainScene.tap(cabinet, 150);
 
             var frame = GameUI_InteractMainFrame.instance;
             var goodsOpt = frame.uiGoodsOptGroup.GetComponentInChildren<GameUI_InteractGoodsOption>();

@@ -11,9 +11,7 @@ public class ItemUseTests
         MainScene.newGame();
         Goods cabinet = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>()
             .Single(g => g.storeType == Goods.StoreType.Storage);
-        Vector3 p = Camera.main.WorldToScreenPoint(cabinet.transform.position);
-        StandIn.touch(new Vector2(p.x, p.y));
-        StandIn.frames(150);
+        MainScene.tap(cabinet, 150);
         MainScene.click("uiSubFuncBtn", 30);
         StandIn.pressKey(KeyCode.B);
         StandIn.frames(5);

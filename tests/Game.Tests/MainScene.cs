@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -10,12 +11,30 @@ sealed class MainScene : IDisposable
 {
     readonly string m_dir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 
-    public MainScene()
+    public MainScene() { boot(m_dir); }
+
+    /// <summary>A fresh start of the host's main scene, its saves in DIR, and its first frame.</summary>
+    public static void boot(string dir)
     {
         StandIn.reset();
-        Application.persistentDataPath = m_dir;
+        Application.persistentDataPath = dir;
         StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
         StandIn.frame();
+    }
+
+    /// <summary>Frames (with time for the community server to answer) until DONE holds.</summary>
+    public static void waitFor(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++) { StandIn.frame(); Thread.Sleep(10); }
+        Assert.True(done(), string.Join("\n", StandIn.exceptions));
+    }
+
+    /// <summary>A touch on the screen point where the camera sees TARGET, then the given frames.</summary>
+    public static void tap(Component target, int frames)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
+        StandIn.touch(new Vector2(p.x, p.y));
+        StandIn.frames(frames);
     }
 
     /// <summary>A click on the active object NAME, then the given frames.</summary>

@@ -13,13 +13,6 @@ public class SceneTests
         return GameWorldManager.instance.sceneManager.currentScene;
     }
 
-    static void tap(Part part, int frames)
-    {
-        Vector3 p = Camera.main.WorldToScreenPoint(part.transform.position);
-        StandIn.touch(new Vector2(p.x, p.y));
-        StandIn.frames(frames);
-    }
-
     // The door comes open from the scene data (its tag); a tap on the cabinet walks the player up the stair through
     // it. Closed, the walk graph has no way past it and the tap is refused; key 1 (not 2) opens it again.
     [Fact]
@@ -35,13 +28,13 @@ public class SceneTests
             Assert.False(door.isClosed);
 
             door.close();
-            tap(cabinet, 300);
+            MainScene.tap(cabinet, 300);
             Assert.Equal(ground, player.transform.position.y);
             Assert.Null(player.currentEnterGoods);
 
             Assert.False(door.open(2));
             Assert.True(door.open(1));
-            tap(cabinet, 400);
+            MainScene.tap(cabinet, 400);
             Assert.Equal(cabinet, player.currentEnterGoods);
             Assert.Equal(ground + 4, player.transform.position.y, 3);
             Assert.Empty(StandIn.exceptions);

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -18,11 +17,7 @@ public class SettingsTests
             MainScene.click("uiToggleGameGuide");
             MainScene.click("GameSetting(Clone)/BackBtn");
 
-            string dir = Application.persistentDataPath;
-            StandIn.reset();
-            Application.persistentDataPath = dir;
-            StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
-            StandIn.frame();
+            MainScene.boot(Application.persistentDataPath);
             Assert.Equal(0.6f, GameWorldManager.instance.system.audio_BgmVolume);
             Assert.False(GameWorldManager.instance.system.ui_newGameGuide);
             Assert.Empty(StandIn.exceptions);
