@@ -166,6 +166,7 @@ public class AsideCurtain : MonoBehaviour
 		m_objList.Clear();
 		
 		m_currentAsideIdx = -1;
+		m_state = State.Normal;
 		m_fadeOutTimer = 0.0f;
 		m_fadeInTimer = 0.0f;
 		m_fadeBoostValue = 1.0f;

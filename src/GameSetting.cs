@@ -199,6 +199,8 @@ public class GameSetting : MonoBehaviour
 	private void _onReviewGameGuideEnded()
 	{
 		m_reviewGameGuideFlag = false;
+		// The guide unpaused the game, but time stays held while this panel is still open.
+		m_world.system.pause = m_opened;
 	}
 
 	// Message

@@ -604,7 +604,7 @@ public class MainGame : StageManager
     }
     public void xml_saveGameData()
     {
-        if (m_gameLogData == null)
+        if (m_gameLogData == null || m_worldManager.sceneManager.currentScene == null)
         {
             return;
         }

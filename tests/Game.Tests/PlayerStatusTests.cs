@@ -60,14 +60,16 @@ public class PlayerStatusTests
         }
     }
 
-    // Age 12 ends the game (not as a death): back at the title, the end aside plays its curtain out and
-    // leaves game time running again (GameWorldManager.gameAsideCount back at 0).
+    // Age 12 ends the game (not as a death), also while a season's time aside is up: back at the title, the end
+    // aside plays its curtain out and leaves game time running again (GameWorldManager.gameAsideCount back at 0),
+    // and quitting at the title saves nothing.
     [Fact]
     public void AgeTwelveEndsGameWithEndAside()
     {
         using (new MainScene())
         {
             MainScene.newGame();
+            MainScene.command("season 1");
             MainScene.command("年龄 12");
             Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
             GameAside aside = Object.FindObjectOfType<GameAside>();
@@ -75,6 +77,8 @@ public class PlayerStatusTests
             StandIn.frames(60);
             Assert.True(aside == null);
             Assert.Equal(0, GameWorldManager.instance.gameAsideCount);
+            StandIn.quit();
+            Assert.False(System.IO.File.Exists(DataPathManager.saveData + "data.sav"));
             Assert.Empty(StandIn.exceptions);
         }
     }

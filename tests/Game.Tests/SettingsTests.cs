@@ -23,4 +23,24 @@ public class SettingsTests
             Assert.Empty(StandIn.exceptions);
         }
     }
+
+    // The guide book reviewed from the in-game settings panel unpauses nothing when it ends: time stays held while
+    // the panel is open, and runs again once it is closed.
+    [Fact]
+    public void GuideReviewedFromSettingsKeepsTimeHeld()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            StandIn.pressKey(KeyCode.Escape);
+            StandIn.frame();
+            MainScene.click("ReviewGuideBtn", 30);
+            MainScene.click("Page1", 30);
+            MainScene.click("Page2", 30);
+            Assert.True(GameWorldManager.instance.system.pause);
+            MainScene.click("GameSetting(Clone)/BackBtn");
+            Assert.False(GameWorldManager.instance.system.pause);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
 }
