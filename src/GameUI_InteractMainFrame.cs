@@ -53,6 +53,10 @@ public class GameUI_InteractMainFrame : MonoBehaviour {
             opt.interact(uiPlayerOpt);
             m_goodsOptList.Add(opt);
         }
+        // The player's side acts on the first goods until another one is chosen.
+        if (m_goodsOptList.Count > 0) {
+            uiPlayerOpt.interact(m_goodsOptList[0]);
+        }
     }
 
     public void close()
@@ -62,6 +66,7 @@ public class GameUI_InteractMainFrame : MonoBehaviour {
             opt.destroy();
         }
         m_goodsOptList.Clear();
+        uiPlayerOpt.interact(null);
         uiPlayerOpt.close();
     }
 
@@ -82,6 +87,7 @@ public class GameUI_InteractMainFrame : MonoBehaviour {
     {
         if (opt != uiPlayerOpt) {
             uiPlayerOpt.restoration();
+            uiPlayerOpt.interact(opt);
         }
         foreach (var goodsOpt in m_goodsOptList) {
             if (goodsOpt != opt) {

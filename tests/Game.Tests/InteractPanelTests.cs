@@ -1,5 +1,7 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class InteractPanelTests
@@ -32,6 +34,52 @@ public class InteractPanelTests
             Assert.Equal(new[] { "面包", "毛巾" }, names(goodsOpt));
             Assert.Equal("橘子", GameWorldManager.instance.player.goodsPack.itemList.Single().uName);
             Assert.Equal(2, cabinet.goodsPack.itemList.Count);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    static GameObject subBtn(GameUI_InteractOption opt, ItemGoods item)
+    {
+        return opt.GetComponentsInChildren<GameUI_InteractItemOption>().Single(o => o.item == item).uiSubFuncBtn.gameObject;
+    }
+
+    // The player's half: at the home cabinet an item's put button moves it into the cabinet's list; at the shop
+    // counter an item's sell button shows its sell cost, pays it and moves the item into the counter's pack.
+    [Fact]
+    public void PlayerItemPutIntoCabinetAndSoldAtShop()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            MainScene.command("item 毛巾 1");
+            MainScene.command("item 面包 1");
+            Player player = GameWorldManager.instance.player;
+            ItemGoods towel = player.goodsPack.itemList.Single(ig => ig.uName == "毛巾");
+            ItemGoods bread = player.goodsPack.itemList.Single(ig => ig.uName == "面包");
+            Goods cabinet = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>()
+                .Single(g => g.storeType == Goods.StoreType.Storage);
+            MainScene.tap(cabinet, 150);
+
+            var frame = GameUI_InteractMainFrame.instance;
+            Assert.True(PointerInput.click(subBtn(frame.uiPlayerOpt, towel)));
+            StandIn.frames(5);
+            Assert.Contains(towel, cabinet.goodsPack.itemList);
+            Assert.Equal(new[] { "面包" }, names(frame.uiPlayerOpt));
+            Assert.Equal(2, names(frame.uiGoodsOptGroup.GetComponentInChildren<GameUI_InteractGoodsOption>()).Count(n => n == "毛巾"));
+
+            MainScene.command("scene 1201", 1);
+            StandIn.frames(300);
+            Goods counter = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>().Single(g => g.name == "ShopCounter");
+            MainScene.tap(counter, 200);
+            double money = player.money;
+            float cost = GameWorldManager.instance.getItemSellCost(bread);
+            GameObject sell = subBtn(frame.uiPlayerOpt, bread);
+            Assert.Equal(cost.ToString(), sell.GetComponentInChildren<Text>().text);
+            Assert.True(PointerInput.click(sell));
+            StandIn.frames(5);
+            Assert.Equal(money + cost, player.money, 3);
+            Assert.Contains(bread, counter.goodsPack.itemList);
+            Assert.Empty(player.goodsPack.itemList);
             Assert.Empty(StandIn.exceptions);
         }
     }
