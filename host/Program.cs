@@ -1,4 +1,5 @@
-// The Unity player's part: loads the main scene (MainScene.txt beside this file) as Unity loads the first scene,
+// The Unity player's part: loads the main scene (MainScene.txt beside this file, or the scene file named as its
+// argument, e.g. host/SceneMaker.txt) as Unity loads the first scene,
 // runs frames, and takes typed commands from standard input, one a line (see README.md). It sets nothing that
 // the game's own code sets.
 using System;
@@ -13,10 +14,10 @@ static class Program
 {
     static int s_reported;
 
-    static void Main()
+    static void Main(string[] args)
     {
         Console.OutputEncoding = System.Text.Encoding.UTF8;
-        StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, "host", "MainScene.txt")));
+        StandIn.loadPlaceholder(File.ReadAllText(Path.Combine(StandIn.projectRoot, args.Length > 0 ? args[0] : "host/MainScene.txt")));
         StandIn.frames(2);
         report();
         string line;

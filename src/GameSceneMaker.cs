@@ -55,9 +55,12 @@ public class GameSceneMaker : MonoBehaviour
 	
 	private void Start()
 	{
-		m_scene.loadLocalData();
+		if (!m_scene.loadLocalData())
+		{
+			return;
+		}
 		m_scene.buildScene(true);
-		m_scene.buildMap();
+		GameWorldManager.instance.sceneManager.changeScene(m_scene);
 		
 		if (m_scene.parts.Count > 0)
 		{
