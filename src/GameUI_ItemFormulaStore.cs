@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Lists the formulas that the player knows and the goods can make, one row each, and forwards
-/// the row selection through its event.
+/// Lists the formulas that the player knows and the goods can make, one row each, forwards the
+/// row selection through its event and makes the selected formula.
 /// </summary>
 public class GameUI_ItemFormulaStore : MonoBehaviour
 {
@@ -105,6 +105,39 @@ public class GameUI_ItemFormulaStore : MonoBehaviour
 			if (onFormulaSelectEvent != null) {
 				onFormulaSelectEvent(opt);
 			}
+			_make(opt.formulaData);
 		}
+	}
+
+	/// <summary>
+	/// Quick make: each consume entry takes the first matching item of the user's pack or an
+	/// entered storage; the make is refused when check fails on that choice.
+	/// </summary>
+	private void _make(ItemFormulaData data) {
+		Player player = GameWorld.Player;
+		GameItemMakeAction makeAct = new GameItemMakeAction(data, GameItemMakeAction.State.QuickReady, player);
+		makeAct.clear();
+
+		List<ItemGoods> items = new List<ItemGoods>(player.goodsPack.itemList);
+		if (player.currentEnterGoods.storeType == Goods.StoreType.Storage) {
+			items.AddRange(player.currentEnterGoods.goodsPack.itemList);
+		}
+		List<Dictionary<string, ItemFormulaData.ConsumeItemInfo>> consumes = new List<Dictionary<string, ItemFormulaData.ConsumeItemInfo>>(data.mainConsumeItemList);
+		consumes.AddRange(data.subConsumeItemList);
+		foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> consume in consumes) {
+			ItemGoods ig = items.Find(i => GameItemMakeAction.checkMaterialItem(i, consume.Values));
+			if (ig != null) {
+				makeAct.setItemMaterial(ig);
+			}
+		}
+		if (data.makeType == ItemFormulaData.MakeType.Revise) {
+			makeAct.setReviseItem(items.Find(i => i.itemId == data.resultList_reviseInfo.itemId && (data.resultList_reviseInfo.state == string.Empty || i.stateIndexName == data.resultList_reviseInfo.state)));
+		}
+
+		if (!makeAct.check()) {
+			player.say("材料或技能不够...", 6);
+			return;
+		}
+		player.doAction(makeAct.createActOption(null).createAction(player.currentEnterGoods));
 	}
 }

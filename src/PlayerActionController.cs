@@ -343,9 +343,14 @@ public class PlayerActionController : ActionController
                 isMakeComplete = true;
                 // A null result is only reported for non-revise makes; revise makes finish
                 // silently.
-                if (makeAct.buildItemMakeInfo() == null && makeAct.formulaData.makeType != ItemFormulaData.MakeType.Revise)
+                ItemGoods madeItem = makeAct.buildItemMakeInfo();
+                if (madeItem == null && makeAct.formulaData.makeType != ItemFormulaData.MakeType.Revise)
                 {
                     m_character.say("一无所获...", 7);
+                }
+                else if (madeItem != null && onItemMakeCompleteEvent != null)
+                {
+                    onItemMakeCompleteEvent(madeItem.uName, madeItem.uLevel);
                 }
             }
         }

@@ -109,18 +109,32 @@ public class EconomyTests
         }
     }
 
-    // The workbench's make tab lists the known recipes of its class; picking one selects its row.
+    // The workbench's make tab lists the known recipes of its class. Choosing 毛巾 with 橘子 and 面包 in the pack runs
+    // the make act; when it completes 毛巾 takes their place. Chosen again without them, it is refused and makes nothing.
     [Fact]
-    public void WorkbenchListsKnownRecipes()
+    public void WorkbenchMakesKnownRecipe()
     {
         using (new MainScene())
         {
-            touchInShop("Workbench", "make all");
+            Goods workbench = touchInShop("Workbench", "make 30001", "item 橘子 0", "item 面包 0");
+            Player player = GameWorldManager.instance.player;
             var row = GameUI_InteractMainFrame.instance.uiGoodsOptGroup.GetComponentInChildren<GameUI_ItemFormulaOption>();
             Assert.Equal("毛巾", row.uiTextName.text);
             Assert.True(PointerInput.click(row.gameObject));
+            StandIn.frames(300);
+            Assert.IsType<GameItemMakeAction>(player.actController.currentAct.checker);
+            StandIn.frames(620);
+            Assert.Null(player.actController.currentAct);
+            Assert.Equal("毛巾", player.goodsPack.itemList.Single().uName);
+            Assert.Contains(player.GetSomeTipsGroup.GetComponentsInChildren<Text>(true), t => t.text == "制作完成");
+
+            MainScene.tap(workbench, 200);
+            row = GameUI_InteractMainFrame.instance.uiGoodsOptGroup.GetComponentInChildren<GameUI_ItemFormulaOption>();
+            Assert.True(PointerInput.click(row.gameObject));
             StandIn.frames(2);
-            Assert.True(row.uiImgFocus.enabled);
+            Assert.Equal("材料或技能不够...", player.uiSpeakText.text);
+            Assert.Null(player.actController.currentAct);
+            Assert.Equal("毛巾", player.goodsPack.itemList.Single().uName);
             Assert.Empty(StandIn.exceptions);
         }
     }
