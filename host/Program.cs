@@ -58,9 +58,11 @@ static class Program
             case "screen": screen(); return;
             case "click":
             case "type":
+            case "slide":
                 GameObject go = StandIn.findActive(arg);
                 if (go == null) { Console.WriteLine("no active object " + arg); return; }
                 if (a[0] == "click") { if (!PointerInput.click(go)) Console.WriteLine("nothing took the click on " + StandIn.pathOf(go)); break; }
+                if (a[0] == "slide") { if (go.GetComponent<Slider>() is Slider s) s.value = float.Parse(a[2], CultureInfo.InvariantCulture); else Console.WriteLine("no Slider on " + StandIn.pathOf(go)); break; } // as a drag sets it
                 InputField field = go.GetComponent<InputField>();
                 if (field == null) { Console.WriteLine("no InputField on " + StandIn.pathOf(go)); return; }
                 field.TypeText(a.Length > 2 ? a[2] : "");

@@ -50,6 +50,29 @@ public class EconomyTests
         }
     }
 
+    // The play screen shows the money. With too little, the buy button of 面包 (cost 5) has the system say so; with
+    // enough, the shown money falls by the cost.
+    [Fact]
+    public void BuyShowsMoneyAndSaysWhenTooLittle()
+    {
+        using (new MainScene())
+        {
+            touchInShop("ShopCounter", "money 4");
+            Text money = StandIn.findActive("uiMoney").GetComponent<Text>();
+            Assert.Equal("4.0", money.text);
+            var bread = goodsItems().First(o => o.item.uName == "面包");
+            Assert.True(PointerInput.click(bread.uiSubFuncBtn.gameObject));
+            StandIn.frame();
+            Assert.Equal("= =钱不够!", StandIn.findActive("GameSystemSpeaker(Clone)").GetComponent<SystemSpeaker>().uiSpeakText.text);
+
+            MainScene.command("money 10", 1);
+            Assert.True(PointerInput.click(bread.uiSubFuncBtn.gameObject));
+            StandIn.frames(2);
+            Assert.Equal("5.0", money.text);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
     // The shelf (SellShop) stocks random-sale items (橘子, 面包) over time; a bought one leaves the shelf for the pack.
     [Fact]
     public void SellShelfStocksRandomSaleItemsAndSellsThem()

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class InteractPanelTests
@@ -32,6 +33,44 @@ public class InteractPanelTests
             Assert.Equal(new[] { "面包", "毛巾" }, names(goodsOpt));
             Assert.Equal("橘子", GameWorldManager.instance.player.goodsPack.itemList.Single().uName);
             Assert.Equal(2, cabinet.goodsPack.itemList.Count);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    // A tap on the home's bed opens the panel with its act 睡觉; sleeping raises the sleep need (睡眠值).
+    [Fact]
+    public void TouchedBedOffersSleepWhichRaisesSleepNeed()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            MainScene.command("scene 1001", 300);
+            Goods bed = GameWorldManager.instance.sceneManager.currentScene.GetComponentsInChildren<Goods>().Single(g => g.name == "Bed2010");
+            MainScene.tap(bed, 300);
+            var act = GameUI_InteractMainFrame.instance.uiGoodsOptGroup.GetComponentInChildren<GameUI_ActionOption>();
+            Assert.Equal("睡觉", act.uiTextName.text);
+            double before = GameWorldManager.instance.player.info.Sleep.value;
+            Assert.True(PointerInput.click(act.gameObject));
+            StandIn.frames(300);
+            Assert.True(GameWorldManager.instance.player.info.Sleep.value > before);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    // An item dropped from the pack (console "item ~ 面包") lies in the scene; a click on it walks the player there and
+    // picks it up into the pack again.
+    [Fact]
+    public void DroppedItemIsPickedUpByClick()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            MainScene.command("item 面包 1");
+            MainScene.command("item ~ 面包");
+            Player player = GameWorldManager.instance.player;
+            Assert.Empty(player.goodsPack.itemList);
+            MainScene.click("ItemGoods(Clone)", 200);
+            Assert.Equal("面包", player.goodsPack.itemList.Single().uName);
             Assert.Empty(StandIn.exceptions);
         }
     }

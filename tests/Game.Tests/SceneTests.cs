@@ -41,19 +41,25 @@ public class SceneTests
         }
     }
 
-    // Scene 1201's main light (group 0) is switched on at 18:00 and off at 06:00 by game time; while on it fills what
-    // the world light lacks; save/Continue keeps it on (and rebuilds the door open from its tag).
+    // Scene 1201's main light (group 0) is switched on at 18:00 and off at 06:00 by game time, with the switch's
+    // clip; while on it fills what the world light lacks; the music is the night clip from 19:00 to 07:00, else the day
+    // clip (after a fade); save/Continue keeps the light on (and rebuilds the door open from its tag).
     [Fact]
     public void LightsFollowGameTimeAndSave()
     {
         using (new MainScene())
         {
             LightManager lights = shop().lightManager;
+            AudioSource music = MainGame.instance.GetComponent<AudioPlayer>().audioSource;
             Assert.Equal(0f, lights.currentMainLightValue);
-            MainScene.command("hour 18", 2);
+            Assert.Equal("BgmNight", music.clip.name);
+            MainScene.command("hour 18", 30);
             Assert.Equal(0.7f - GameWorldManager.instance.worldLightValue, lights.currentMainLightValue, 3);
-            MainScene.command("hour 22", 2);
+            Assert.Equal("LightSwitch", GameWorldManager.instance.transform.Find("MainLightAudioPlayer").GetComponent<AudioPlayer>().audioSource.clip.name);
+            Assert.Equal("BgmDay", music.clip.name);
+            MainScene.command("hour 22", 30);
             Assert.Equal(0.7f, lights.currentMainLightValue, 3);
+            Assert.Equal("BgmNight", music.clip.name);
 
             StandIn.pressKey(KeyCode.Escape);
             StandIn.frame();

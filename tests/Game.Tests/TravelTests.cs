@@ -33,7 +33,20 @@ public class TravelTests
         }
     }
 
-    // The first result unlocks the school; the map (key M) then shows its site, and moving there changes scene.
+    // At New Game the map is closed (it opens only by its button or key M).
+    [Fact]
+    public void MapIsClosedAtNewGame()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            Assert.False(GameMap.instance.gameObject.activeInHierarchy);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    // The first result unlocks the school; the map (key M) then shows its site, not the undiscovered shop's, and
+    // moving there changes scene.
     [Fact]
     public void MapTravelsToUnlockedScene()
     {
@@ -44,6 +57,7 @@ public class TravelTests
             MainScene.click("uiBtnClose");
             StandIn.pressKey(KeyCode.M);
             StandIn.frames(2);
+            Assert.Null(StandIn.findActive("Site1201"));
             MainScene.click("Site1101");
             MainScene.click("uiMoveBtn", 100);
             Assert.Equal(1101, GameWorldManager.instance.sceneManager.currentScene.sceneID);
