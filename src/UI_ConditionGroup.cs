@@ -17,7 +17,7 @@ public class UI_ConditionGroup : MonoBehaviour
     {
         get
         {
-            foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>())
+            foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>(true))
             {
                 if (item.condEntry != null)
                 {
@@ -29,7 +29,7 @@ public class UI_ConditionGroup : MonoBehaviour
     }
     public void clear()
     {
-        foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>())
+        foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>(true))
         {
             // Destroy is deferred to the end of the frame, so the cleared children are still found
             // by GetComponentsInChildren during this frame.
@@ -40,7 +40,7 @@ public class UI_ConditionGroup : MonoBehaviour
     public void getValue(ref List<ConditionEntry> result)
     {
         result = new List<ConditionEntry>();
-        foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>())
+        foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>(true))
         {
             var cond = item.condEntry;
             if (cond == null)
@@ -58,7 +58,7 @@ public class UI_ConditionGroup : MonoBehaviour
     public void getValue(ref ConditionSet result)
     {
         List<ConditionEntry> condList = new List<ConditionEntry>();
-        foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>())
+        foreach (var item in uiGroup.GetComponentsInChildren<ConditionEntryButton>(true))
         {
             var cond = item.condEntry;
             if (cond == null)

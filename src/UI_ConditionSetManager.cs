@@ -113,7 +113,7 @@ public class UI_ConditionSetManager_Normal : UI_ConditionSetManager {
     public override void clear() {
         // Destroy takes effect at the end of the frame, so the groups are still found by
         // GetComponentsInChildren in this same frame.
-        UI_ConditionGroup[] groups = uiGroup.GetComponentsInChildren<UI_ConditionGroup>();
+        UI_ConditionGroup[] groups = uiGroup.GetComponentsInChildren<UI_ConditionGroup>(true);
         foreach (UI_ConditionGroup group in groups) {
             Destroy(group.gameObject);
         }
@@ -124,7 +124,7 @@ public class UI_ConditionSetManager_Normal : UI_ConditionSetManager {
     /// <param name="result">条件集的列表。</param>
     public override void getValue(ref List<ConditionSet> result) {
         result = new List<ConditionSet>();
-        UI_ConditionGroup[] groups = uiGroup.GetComponentsInChildren<UI_ConditionGroup>();
+        UI_ConditionGroup[] groups = uiGroup.GetComponentsInChildren<UI_ConditionGroup>(true);
         foreach (UI_ConditionGroup group in groups) {
             List<ConditionEntry> condList = new List<ConditionEntry>();
             group.getValue(ref condList);

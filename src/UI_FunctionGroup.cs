@@ -22,7 +22,7 @@ public class UI_FunctionGroup : MonoBehaviour {
 /// True when no child button holds an entry, so a group of only blank buttons counts as empty.
 /// </summary>
 public bool empty { get {
-    FunctionEntryButton[] objArr = uiGroup.GetComponentsInChildren<FunctionEntryButton>();
+    FunctionEntryButton[] objArr = uiGroup.GetComponentsInChildren<FunctionEntryButton>(true);
     foreach (FunctionEntryButton bt in objArr) {
         if (bt.funcEntry != null) {
             return false;
@@ -36,7 +36,7 @@ public bool empty { get {
     /// frame still finds these buttons.
     /// </summary>
     public void clear() {
-        FunctionEntryButton[] objArr = uiGroup.GetComponentsInChildren<FunctionEntryButton>();
+        FunctionEntryButton[] objArr = uiGroup.GetComponentsInChildren<FunctionEntryButton>(true);
         foreach (FunctionEntryButton bt in objArr) {
             Destroy(bt.gameObject);
         }

@@ -159,7 +159,7 @@ public class UI_ResultEditor : MonoBehaviour
         string s = string.Empty;
         if (uiCond != null)
         {
-            ConditionEntryButton[] btns = uiCond.uiGroup.GetComponentsInChildren<ConditionEntryButton>();
+            ConditionEntryButton[] btns = uiCond.uiGroup.GetComponentsInChildren<ConditionEntryButton>(true);
 
             foreach (ConditionEntryButton i in btns)
             {

@@ -45,7 +45,7 @@ public class UI_SceneManager : MonoBehaviour
 
     public void clear()
     {
-        UI_SceneOption[] opts = current.GetComponentsInChildren<UI_SceneOption>();
+        UI_SceneOption[] opts = current.GetComponentsInChildren<UI_SceneOption>(true);
         foreach (UI_SceneOption opt in opts)
         {
             // Clearing moves every selected option back into the candidate grid instead of
@@ -62,7 +62,7 @@ public class UI_SceneManager : MonoBehaviour
     {
         resultSceneList = new List<int>();
 
-        UI_SceneOption[] opts = current.GetComponentsInChildren<UI_SceneOption>();
+        UI_SceneOption[] opts = current.GetComponentsInChildren<UI_SceneOption>(true);
         foreach (UI_SceneOption opt in opts)
         {
             resultSceneList.Add(opt.value);
@@ -77,7 +77,7 @@ public class UI_SceneManager : MonoBehaviour
         {
             // Only options currently in the candidate grid match, so a duplicate id in the list is
             // applied once and unknown ids are ignored.
-            UI_SceneOption[] scList = other.GetComponentsInChildren<UI_SceneOption>();
+            UI_SceneOption[] scList = other.GetComponentsInChildren<UI_SceneOption>(true);
             foreach (UI_SceneOption sc in scList)
             {
                 if (scId == sc.value)

@@ -20,7 +20,7 @@ public class UI_TimeRangeManager : MonoBehaviour
 
     public void clear()
     {
-        UI_TimeRangeOption[] opts = uiGridTimeRangeList.GetComponentsInChildren<UI_TimeRangeOption>();
+        UI_TimeRangeOption[] opts = uiGridTimeRangeList.GetComponentsInChildren<UI_TimeRangeOption>(true);
         foreach (UI_TimeRangeOption opt in opts)
         {
             Destroy(opt.gameObject);
@@ -29,7 +29,7 @@ public class UI_TimeRangeManager : MonoBehaviour
 
     public bool check()
     {
-        UI_TimeRangeOption[] opts = uiGridTimeRangeList.GetComponentsInChildren<UI_TimeRangeOption>();
+        UI_TimeRangeOption[] opts = uiGridTimeRangeList.GetComponentsInChildren<UI_TimeRangeOption>(true);
         foreach (UI_TimeRangeOption opt in opts)
         {
             if (!opt.check())
@@ -44,7 +44,7 @@ public class UI_TimeRangeManager : MonoBehaviour
     {
         resultTimeRangeList = new List<TimeRange>();
 
-        UI_TimeRangeOption[] opts = uiGridTimeRangeList.GetComponentsInChildren<UI_TimeRangeOption>();
+        UI_TimeRangeOption[] opts = uiGridTimeRangeList.GetComponentsInChildren<UI_TimeRangeOption>(true);
         foreach (UI_TimeRangeOption opt in opts)
         {
             // Options whose input fails their check give an empty value and are left out.
