@@ -264,6 +264,7 @@ public class Npc : Character
             m_onGameStartReloadMotion = false;
             _tryRestoreMotion(false);
         }
+        _updateReaction(m_motionList[m_currentMotionIdx]);
     }
 
     protected override void _onGameTimeUpdate(float gameDeltaTime)

@@ -89,6 +89,29 @@ public class EconomyTests
         }
     }
 
+    // Each rummage cycle (act 6, CycleEffect2 = AttributeFunction 5) adds 10 exp to 拾荒: one search (five cycles)
+    // fills half of its bar in the skill panel (key S), a second one raises it to level 1.
+    [Fact]
+    public void RummagingRaisesScavengingSkill()
+    {
+        using (new MainScene())
+        {
+            Goods bin = touchInShop("TrashBin");
+            Assert.True(PointerInput.click(StandIn.findActive("ActOption(Clone)")));
+            StandIn.frames(600);
+            StandIn.pressKey(KeyCode.S);
+            StandIn.frames(2);
+            Assert.Equal("拾荒", StandIn.findActive("SkillItem(Clone)/UI_Text_SkillName").GetComponent<Text>().text);
+            Assert.Equal(0.5f, StandIn.findActive("SkillItem(Clone)/UI_Slider_ExpBar").GetComponent<Slider>().value);
+            StandIn.pressKey(KeyCode.S);
+            MainScene.tap(bin, 30);
+            Assert.True(PointerInput.click(StandIn.findActive("ActOption(Clone)")));
+            StandIn.frames(600);
+            Assert.Equal(1, GameWorldManager.instance.player.skillManager.getSkill("拾荒").level);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
     // Once the player knows recipe 30001 (console "make"), key A opens the recipe viewer on its class 手工: the recipe,
     // its materials and its result.
     [Fact]

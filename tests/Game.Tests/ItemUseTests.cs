@@ -43,6 +43,29 @@ public class ItemUseTests
         }
     }
 
+    // Eating (Action 10201, CycleEffect2 = AttributeFunction 6) adds the buff 饱足: its HUD button shows and 体质 is
+    // 100 higher while it lasts; 60 game minutes after the last bite it expires, the button goes and 体质 is back.
+    [Fact]
+    public void EatingGivesTimedBuffThatExpires()
+    {
+        using (new MainScene())
+        {
+            takeOrangeAndOpenPack();
+            Player player = GameWorldManager.instance.player;
+            double constitution = player.info.Constitution.value;
+            MainScene.click("uiOptFrame", 5);
+            MainScene.click("ActOption(Clone)", 100);
+            Assert.Null(player.actController.currentAct);
+            Assert.NotNull(StandIn.findActive("uiBuffBtnGroup/饱足"));
+            Assert.Equal(constitution + 100, player.info.Constitution.value);
+
+            StandIn.frames(1800);
+            Assert.Null(StandIn.findActive("uiBuffBtnGroup/饱足"));
+            Assert.Equal(constitution, player.info.Constitution.value);
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
     // Console `feature 1` gives the first pack item feature 1 精致 (FeatureData.pkg): its row shows "精致的" and the
     // feature's addCost (2) and level raise what the item costs.
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -31,6 +32,36 @@ public class NpcTests
             Assert.Equal(bin.transform.position.x, npc.transform.position.x, 0.5);
             Assert.True(npc.uiSpeakFrame.gameObject.activeSelf);
             Assert.Contains(npc.uiSpeakText.text, new[] { "看看今天有什么好东西", "垃圾桶里说不定有宝贝" });
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
+    // NpcAi row 3: NPC 2 keeps the shop counter from 09:00 (hard action 4, 看店). With the player away at the bin it
+    // only greets; once the player walks up to the counter it says its reaction line (ReAction 3).
+    [Fact]
+    public void NpcReactsToPlayerWhoComesNear()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            MainScene.command("scene 1201", 300);
+            GameWorldManager world = GameWorldManager.instance;
+            Npc keeper = world.characterManager.findNpc(2);
+            Goods[] goods = world.sceneManager.currentScene.GetComponentsInChildren<Goods>();
+            MainScene.tap(goods.Single(g => g.name == "TrashBin"), 300);
+
+            for (int i = 0; i < 8000 && keeper.actController.currentAct == null; i++) StandIn.frames(1);
+            Assert.Equal("看店", keeper.actController.currentAct.data.Name);
+            Assert.Equal(9, world.gameTime.hour);
+            Assert.Equal("开门啦", keeper.uiSpeakText.text);
+
+            Player player = world.player;
+            Assert.True(player.getDistance(keeper) > world.system.characterTalkDist);
+            MainScene.tap(goods.Single(g => g.name == "ShopCounter"), 0);
+            for (int i = 0; i < 150 && keeper.uiSpeakText.text == "开门啦"; i++) StandIn.frames(1);
+            Assert.Equal("小朋友,想买点什么?", keeper.uiSpeakText.text);
+            Assert.True(keeper.uiSpeakFrame.gameObject.activeSelf);
+            Assert.True(player.getDistance(keeper) <= world.system.characterTalkDist);
             Assert.Empty(StandIn.exceptions);
         }
     }
