@@ -41,6 +41,22 @@ public class EditorTests
         MainScene.click("ArgsInputManager(Clone)/uiOkBtn");
     }
 
+    // Logged in, a new event named 捉迷藏 with a story and a default result 找到了 whose effect (money +10) is picked
+    // through the logic tree and closed with OK.
+    static LoginManager newEvent(CommunityServer server)
+    {
+        LoginManager lm = login(server);
+        MainScene.click("NewEventBtn");
+        type("uiTextEventName", "捉迷藏");
+        type("uiTextMainStory", "和小伙伴玩捉迷藏。");
+        MainScene.click("uiDefaultBaseBtn");
+        type("uiDefaultEditor/uiName", "找到了");
+        MainScene.click("uiFunc/uiGroup/uiCreateBtn", 2);
+        pickEntry("10", "选项", "主角", "主属性", "金钱", "增加");
+        MainScene.click("uiDefaultEditor/uiOkBtn");
+        return lm;
+    }
+
     // Logged in to the community, a new event is filled in the editor (name, story, age and time range, a default
     // result with one effect picked through the logic tree), kept with Ctrl+S and saved: LoginManager writes it to
     // the local .ent, which reads back as the event, and uploads it under the account's next index.
@@ -53,15 +69,7 @@ public class EditorTests
         {
             using (new MainScene())
             {
-                LoginManager lm = login(server);
-                MainScene.click("NewEventBtn");
-                type("uiTextEventName", "捉迷藏");
-                type("uiTextMainStory", "和小伙伴玩捉迷藏。");
-                MainScene.click("uiDefaultBaseBtn");
-                type("uiDefaultEditor/uiName", "找到了");
-                MainScene.click("uiFunc/uiGroup/uiCreateBtn", 2);
-                pickEntry("10", "选项", "主角", "主属性", "金钱", "增加");
-                MainScene.click("uiDefaultEditor/uiOkBtn");
+                LoginManager lm = newEvent(server);
                 MainScene.click("uiSetCondInfoBtn");
                 type("uiTextFrom", "3");
                 type("uiTextTo", "6");
@@ -99,15 +107,7 @@ public class EditorTests
         {
             using (new MainScene())
             {
-                LoginManager lm = login(server);
-                MainScene.click("NewEventBtn");
-                type("uiTextEventName", "捉迷藏");
-                type("uiTextMainStory", "和小伙伴玩捉迷藏。");
-                MainScene.click("uiDefaultBaseBtn");
-                type("uiDefaultEditor/uiName", "找到了");
-                MainScene.click("uiFunc/uiGroup/uiCreateBtn", 2);
-                pickEntry("10", "选项", "主角", "主属性", "金钱", "增加");
-                MainScene.click("uiDefaultEditor/uiOkBtn");
+                LoginManager lm = newEvent(server);
                 MainScene.click("uiCreateBtnArea/uiCreateBtn");
                 type("ResultEditor(Clone)/uiName", "长大了");
                 MainScene.click("uiCond/uiGroup/uiCreateBtn", 2);
