@@ -114,16 +114,16 @@ public class AttributeBool : AttributeObject
 	}
 
 	/// <summary>
-	/// Only the exact lowercase strings are accepted, so the "True" produced by valueString is
-	/// rejected and returns false.
+	/// Accepts the lowercase strings and the "True"/"False" produced by valueString; anything
+	/// else is rejected and returns false.
 	/// </summary>
 	bool _set(string s)
 	{
-		if (s == "true")
+		if (s == "true" || s == "True")
 		{
 			return set(true);
 		}
-		else if (s == "false")
+		else if (s == "false" || s == "False")
 		{
 			return set(false);
 		}
