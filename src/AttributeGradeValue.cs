@@ -172,9 +172,9 @@ public class AttributeGradeValue : AttributeValue {
 		else if (_gradeList[_gradeList.Count-1] < _max.value) {
 			_staticGradeList.Add(_max.value);
 			_gradeList.Add(_max.value);
-            // The extra boundary's dynamic entry is set to max rather than zero, so this list
+            // The extra boundary's dynamic entry is set to zero, so this list
             // stays the same length as the other two.
-            _dynamicGradeList.Add(_max.value);
+            _dynamicGradeList.Add(0);
         }
 		// The number of grades is the boundary count minus one. For example, 3 boundaries give 2
 		// grades.
@@ -355,7 +355,7 @@ public class AttributeGradeValue : AttributeValue {
 		else if (_gradeList[_gradeList.Count - 1] < _max.value) {
 			_staticGradeList.Add(_max.value);
 			_gradeList.Add(_max.value);
-            _dynamicGradeList.Add(_max.value);
+            _dynamicGradeList.Add(0);
         }
 		_maxGrade.value = _gradeList.Count - 1;
 
