@@ -295,10 +295,13 @@ public class AttributeLevel : AttributeObject
         for (int i = 0; i <= (int)_maxLevel.value; ++i)
         {
             // Advances to the next "range" child element before each read.
-            do
+            if (i == 0 || xReader.NodeType != XmlNodeType.Element)
             {
-                xReader.Read();
-            } while (xReader.NodeType != XmlNodeType.Element);
+                do
+                {
+                    xReader.Read();
+                } while (xReader.NodeType != XmlNodeType.Element);
+            }
 
             _expRangeList.Add(int.Parse(xReader.ReadElementString()));
         }
@@ -378,8 +381,8 @@ public class AttributeLevel : AttributeObject
 
     public bool addExpWithLvLimit(int value, int LvLimit)
     {
-        // Lifetime experience, using the displayed level, so a temporary bonus changes this total.
-        int gross = getGrossExp(level) + exp;
+        // Lifetime experience, using the static level, so a temporary bonus does not change this total.
+        int gross = getGrossExp(_staticLv) + exp;
         if (value > 0)
         {
             // The most total experience allowed: one point short of leaving the limit level. With
@@ -424,6 +427,7 @@ public class AttributeLevel : AttributeObject
         // these thresholds.
         _expRangeList = list;
         _maxLevel.value = _expRangeList.Count - 1;
+        _reviseLv();
         _updateValues();
     }
 
