@@ -21,11 +21,14 @@ public class AttributeSwitch : AttributeObject {
     string _strValue = null;
     List<AttributeObject> m_objs = new List<AttributeObject>();
     /// <summary>
-    /// These dictionaries are static and set() adds to them, so every AttributeSwitch instance
-    /// shares one function table. Calling set() again with a key already present throws on Add.
+    /// These static dictionaries stay empty: set() adds to each instance's own tables below, so
+    /// every AttributeSwitch instance has its own function table. Calling set() again on the same
+    /// instance with a key already present throws on Add.
     /// </summary>
     public static Dictionary<string, GameLogic.ConditionData> _condDict = new Dictionary<string, GameLogic.ConditionData>();
     public static Dictionary<string, GameLogic.FunctionData> _funcDict = new Dictionary<string, GameLogic.FunctionData>();
+    private Dictionary<string, GameLogic.ConditionData> m_condDict = new Dictionary<string, GameLogic.ConditionData>();
+    private Dictionary<string, GameLogic.FunctionData> m_funcDict = new Dictionary<string, GameLogic.FunctionData>();
     //---------------------------------------------
     public override double value {get{return m_objs.Count;}set{}}
     public override string valueString {
@@ -44,8 +47,8 @@ public class AttributeSwitch : AttributeObject {
         }set{}
     }
     public List<AttributeObject> attributeObjs { get { return m_objs; } }
-    public override Dictionary<string, GameLogic.FunctionData> functionDict { get { return _funcDict; } }
-    public override Dictionary<string, GameLogic.ConditionData> conditionDict { get { return _condDict; } }
+    public override Dictionary<string, GameLogic.FunctionData> functionDict { get { return m_funcDict; } }
+    public override Dictionary<string, GameLogic.ConditionData> conditionDict { get { return m_condDict; } }
     protected override bool _onInit(LogicManager lm)
     {
         return true;
@@ -99,7 +102,7 @@ public class AttributeSwitch : AttributeObject {
                                                                         {
                                                                             ValueArgs vargs = new ValueArgs();
                                                                             vargs.value = -args.value;
-                                                                            buf.set(createIndexNode(),_funcDict[key], vargs);
+                                                                            buf.set(createIndexNode(),m_funcDict[key], vargs);
                                                                         }
 
                                                                         foreach (AttributeObject ao in attributeObjs)
