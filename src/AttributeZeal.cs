@@ -422,14 +422,14 @@ public class AttributeZeal : AttributeObject
     }
     void _updateMaxGrade()
     {
-        // The cap clamps to [1, Count-1]. Grade and value are only pulled down when the cap is
-        // within range and below the current grade.
+        // The cap clamps to [1, Count-1]. Grade and value are pulled down whenever the clamped cap
+        // is below the current grade.
         _maxGrade.value =  _dynamicMaxGrade + _initMaxGrade;
         if (_maxGrade.value >= _gradeList.Count)
             _maxGrade.value = _gradeList.Count - 1;
         else if (_maxGrade.value < 1)
             _maxGrade.value = 1;
-        else if (_maxGrade.value < _grade.value)
+        if (_maxGrade.value < _grade.value)
         {
             _grade.value = _maxGrade.value;
             _val.value = _gradeList[(int)_grade.value];
