@@ -107,6 +107,7 @@ public class AudioPlayer : MonoBehaviour
         m_audioSource.Stop();
         m_audioSource.clip = null;
         m_fadeOutTimer = m_fadeOutTime = 0.0f;
+        m_delayTimer = 0.0f;
         m_next = -1;
     }
 
