@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 [AddComponentMenu("场景/背景组件")]
 public class Background : Part
@@ -37,7 +38,7 @@ public class Background : Part
                 string[] colorRgb = colorStr.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
                 // Four components are expected, in the float text form that _onSave wrote.
-                Color color = new Color(float.Parse(colorRgb[0]), float.Parse(colorRgb[1]), float.Parse(colorRgb[2]), float.Parse(colorRgb[3]));
+                Color color = new Color(float.Parse(colorRgb[0], CultureInfo.InvariantCulture), float.Parse(colorRgb[1], CultureInfo.InvariantCulture), float.Parse(colorRgb[2], CultureInfo.InvariantCulture), float.Parse(colorRgb[3], CultureInfo.InvariantCulture));
 
                 spr.color = color;
             }
@@ -53,10 +54,10 @@ public class Background : Part
 		
 		if (spr != null)
 		{	
-			bd.tag += spr.color.r;
-			bd.tag += ","+spr.color.g;
-			bd.tag += ","+spr.color.b;
-			bd.tag += ","+spr.color.a;
+			bd.tag += spr.color.r.ToString(CultureInfo.InvariantCulture);
+			bd.tag += ","+spr.color.g.ToString(CultureInfo.InvariantCulture);
+			bd.tag += ","+spr.color.b.ToString(CultureInfo.InvariantCulture);
+			bd.tag += ","+spr.color.a.ToString(CultureInfo.InvariantCulture);
 		}
 		
 		bd.tag += "^";
