@@ -374,7 +374,7 @@ public class Buff
                 if (buffer != null)
                 {
                     buffer.release();
-                    buffer = null;
+                    m_bufferList[i] = null;
                 }
             }
         }
