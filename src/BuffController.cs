@@ -273,8 +273,8 @@ public class BuffController
                 return false;
             }
             int classId = System.Convert.ToInt32(xReader.GetAttribute("id"));
-            // Class entries already present are overwritten. For those ids, the buff list and
-            // dictionary are refilled from the loaded groups below.
+            // Class entries already present are overwritten. The buff list and dictionary are then
+            // refilled from all the class groups below.
             m_buffClass[classId] = new List<Buff>();
             int buffCount = System.Convert.ToInt32(xReader.GetAttribute("num"));
             for (int j = 0; j < buffCount; ++j)
@@ -297,6 +297,8 @@ public class BuffController
             }
         }
 
+        m_buffList.Clear();
+        m_buffDict.Clear();
         foreach (int classId in m_buffClass.Keys)
         {
             foreach (Buff buff in m_buffClass[classId])
