@@ -1409,7 +1409,7 @@ public class Character : Part, ICharacterUseable, ILogicObject, IGoodsPackOwner
 			return 0;
 		}
 
-		int ret = 1;
+		int ret = -1;
 		if(beEnteredMap)
 		{
 			Map.Node originNode = map.addSingleNode(m_lastOrigin,false);
@@ -1420,6 +1420,7 @@ public class Character : Part, ICharacterUseable, ILogicObject, IGoodsPackOwner
                 if (Map.instance.getShortestPathPoints(originNode, destNode, out points, posOffset))
                 {
                     m_movement.move(points);
+                    ret = 1;
                 }
                 else
                 {
