@@ -92,7 +92,7 @@ public class CharacterOntimeUpdater {
         {
             ChangeForNutrition = 200 - ChangeForNutrition + 20;
         }
-        else if (ChangeForNutrition < 20)
+        else if (ChangeForNutrition < 20 || ChangeForNutrition > 200)
         {
             ChangeForNutrition = 20;
         }
