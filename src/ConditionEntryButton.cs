@@ -119,6 +119,7 @@ public class ConditionEntryButton : UI_NodeButton
             case 1:
                 m_state = 0;
                 clearChildren();
+                Destroy(_panel.gameObject);
                 break;
             case 2:
                 m_state = 1;
