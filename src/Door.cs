@@ -57,9 +57,8 @@ public class Door : Part
         // The offset is half the collider height in world units, to the centre of the shape from a
         // bottom pivot.
         posOffset.y = boxCollider2D.size.y * transform.lossyScale.y * 0.5f;
-        // The width is scaled by the y scale rather than x, so it is correct only for uniform
-        // scaling.
-        width = boxCollider2D.size.x * transform.lossyScale.y;
+        // The width is scaled by the x scale, giving the collider width in world units.
+        width = boxCollider2D.size.x * transform.lossyScale.x;
     }
 
     public void close()
