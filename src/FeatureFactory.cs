@@ -444,8 +444,8 @@ public class FeatureFactory
             return true;
 
         List<FeatureData> curExtractList = allExtractList[curIdx];
-        // The exclusion covers only the trait picked in the previous slot, not every earlier one,
-        // so traits two slots apart can still share an id or a tag.
+        // The exclusion covers every trait picked in earlier slots, so no two traits in one result
+        // share an id or a tag.
         if (curExtractList.Count == 0 || (curExtractList.Count == 1 && excludeFt != null && curExtractList[0].id == excludeFt.id))
         {
             if(excludeFt != null)
@@ -457,14 +457,15 @@ public class FeatureFactory
         for(int i=0; i< curExtractList.Count; ++i)
         {
             FeatureData ft = curExtractList[i];
-            // A candidate is kept only if it has no tag in common with the previous pick and a
+            // A candidate is kept only if it has no tag in common with any earlier pick and a
             // different id.
-            if (excludeFt == null || (ft.tagList.Intersect(excludeFt.tagList).Count() == 0 && ft.id != excludeFt.id))
+            if (res.All(r => ft.tagList.Intersect(r.tagList).Count() == 0 && ft.id != r.id))
                 filterList.Add(curExtractList[i]);
             ft = null;
         }
-        // If every candidate was filtered out, filterList is empty and Random.Next(0) returns 0,
-        // so this indexer throws.
+        // If every candidate was filtered out, the extraction fails.
+        if (filterList.Count == 0)
+            return false;
         excludeFt = filterList[Func.random.Next(filterList.Count)];
         res.Add(excludeFt);
 
