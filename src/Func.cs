@@ -876,7 +876,7 @@ public static class Func
         List<T> result = new List<T>();
         foreach (var item in list)
         {
-            result.Insert(random.Next(result.Count), item);
+            result.Insert(random.Next(result.Count + 1), item);
         }
         return result;
     }
@@ -1179,7 +1179,7 @@ public static class Func
     }
     public static void clearChildrenImmediate(GameObject go)
     {
-        foreach (Transform t in go.transform)
+        foreach (Transform t in go.transform.Cast<Transform>().ToList())
         {
             if (t.gameObject != go)
             {
