@@ -105,6 +105,7 @@ public class FunctionEntryButton : UI_NodeButton
             case 1:
                 m_state = 0;
                 clearChildren();
+                Destroy(_panel.gameObject);
                 break;
             case 2:
                 m_state = 1;
