@@ -101,13 +101,12 @@ public class GameAside : MonoBehaviour {
             for(int i = 0; i < asideCurtainDataList.Count; ++i)
             {
                 AsideCurtainData data = asideCurtainDataList[i];
-                // A curtain with no text is skipped, yet later curtains keep their data index i,
-                // so the index passed to setGameAside can differ from the list position that the
-                // leave and destroy handlers use.
+                // A curtain with no text is skipped; later curtains are indexed by their position
+                // in the curtain list, which the leave and destroy handlers use.
                 if (data.asideTextList.Count == 0)
                     continue;
                 AsideCurtain curtain = Instantiate(prefabAsideCurtain) as AsideCurtain;
-                curtain.setGameAside(this, i);
+                curtain.setGameAside(this, m_asideCurtainList.Count);
                 curtain.registerEvent(_onCurtainLeave, _onCurtainDestroy);
                 curtain.color = data.color;
                 curtain.GetComponent<VerticalLayoutGroup>().spacing = data.spacing;
