@@ -231,7 +231,8 @@ public class GameEventEditor : GameEditorBase {
     protected override void _onUpdate() {
         //----- 控制UI的状态
 
-        if (uiWeight.text == string.Empty || int.Parse(uiWeight.text) <= 0) {
+        int weightValue;
+        if (uiWeight.text == string.Empty || !int.TryParse(uiWeight.text, out weightValue) || weightValue <= 0) {
             uiWeight.text = "1";
         }
 
