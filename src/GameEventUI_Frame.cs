@@ -84,6 +84,7 @@ public class GameEventUI_Frame : MonoBehaviour
 
         uiResult.gameObject.SetActive( false );
 
+        StopAllCoroutines();
         StartCoroutine( LoadImage( ed ) );
         transform.SetAsLastSibling();
     }
