@@ -64,7 +64,7 @@ public class GameItemFormulaViewItemGroupUI : MonoBehaviour
                 // Every entry after the first shows the "or" marker. isFirst is cleared even when
                 // the first item is missing, so in that case every shown entry gets the marker.
                 rsInfo.set( dat.name + (i.state == string.Empty ? string.Empty : ("(" + i.state + ")")) , sprite , isFirst == false );
-                rsInfo.transform.SetParent( uiItemGroup );
+                rsInfo.transform.SetParent( uiItemGroup , false );
             }
             else 
             {
