@@ -411,6 +411,7 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 		m_materialDict.Clear();
 		m_features.Clear();
 		m_materialConsumeAddRate = 0.0;
+		m_skillLvDict.Clear();
 		foreach (KeyValuePair<string, int> item in m_initSkillLv)
 		{
 			m_skillLvDict[item.Key] = item.Value;
@@ -537,6 +538,7 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 		m_qualityRate = 0.0;
 		m_materialConsumeAddRate = 0.0;
 		m_features.Clear();
+		m_skillLvDict.Clear();
 		foreach (KeyValuePair<string, int> item2 in m_initSkillLv)
 		{
 			m_skillLvDict[item2.Key] = item2.Value;
