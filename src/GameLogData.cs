@@ -133,9 +133,8 @@ public class GameLogData
 			MemoryStream memoryStream = new MemoryStream();
 			BinaryWriter bw = new BinaryWriter(memoryStream);
 			Write(bw);
-			// GetBuffer returns the whole internal buffer, which can be longer than the written
-			// data, so trailing bytes may follow.
-			array = memoryStream.GetBuffer();
+			// ToArray copies only the written data, without the buffer's unused capacity.
+			array = memoryStream.ToArray();
 			bw.Close();
 			memoryStream.Dispose();
 		}
