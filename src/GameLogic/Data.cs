@@ -981,7 +981,9 @@ namespace GameLogic
 			string key = br.ReadString();
 			string args = br.ReadString();
 			string extend = br.ReadString();
-			return LogicManager.buildConditionEntry( paths, key, args );
+			ConditionEntry ce = LogicManager.buildConditionEntry( paths, key, args );
+			ce.extend = extend;
+			return ce;
 		}
 
 		public void Write( BinaryWriter bw )
@@ -1228,7 +1230,9 @@ namespace GameLogic
 			string key = br.ReadString();
 			string args = br.ReadString();
 			string extend = br.ReadString();
-			return LogicManager.buildFunctionEntry( paths, key, args );
+			FunctionEntry fe = LogicManager.buildFunctionEntry( paths, key, args );
+			fe.extend = extend;
+			return fe;
 		}
 
 		public void Write( BinaryWriter bw )
