@@ -400,15 +400,21 @@ namespace GameLogic
             else
             {
                 // 参数格式分割点,
+                if (arr.Length < argsFormatList.Count)
+                {
+                    result = "错误数据";
+                    return false;
+                }
                 for (int i = 0; i < argsFormatList.Count; i++)
                 {
                     string oStr;
                     isSuccess &= matchObjIndexValue(argsFormatList[i], arr[i], out oStr);
                     desc += oStr + ",";
                 }
-                // Drops the comma appended after the last name. This assumes at least one format
-                // was processed.
-                desc = desc.Substring(0, desc.Length - 1);
+                // Drops the comma appended after the last name, when at least one format was
+                // processed.
+                if (argsFormatList.Count > 0)
+                    desc = desc.Substring(0, desc.Length - 1);
             }
 
             // 还剩余的值
@@ -867,7 +873,7 @@ namespace GameLogic
                             // The range end is read from the next value and checked against the
                             // second dictionary.
                             strIndex++;//范围选择填写第二个数据
-                            if (argsOptionDict.Count <= dataIndex)
+                            if (argsOptionDict.Count <= dataIndex || strIndex >= strs.Length)
                             {
                                 return false;
                             }
@@ -875,6 +881,7 @@ namespace GameLogic
                             {
                                 return false;
                             }
+                            dataIndex++;
                         }
                         break;
                 }
@@ -947,7 +954,9 @@ namespace GameLogic
                 }
                 strIndex++;
             }
-            // Removes the final comma. This assumes at least one type produced output.
+            // Removes the final comma when any type produced output.
+            if (totalArgs.Length == 0)
+                return totalArgs;
             return totalArgs.Substring(0, totalArgs.Length - 1);
         }
         #endregion
