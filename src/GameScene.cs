@@ -1416,7 +1416,7 @@ public class GameScene : MonoBehaviour, GameLogic.ILogicObject, IGoodsPackOwner
     /// </summary>
     public void binary_load(BinaryReader br)
     {
-        m_lightManager.powerOnLightData = br.ReadString();
+        m_powerOnLightData = br.ReadString();
         int itemNum = br.ReadInt32();
         for (int i = 0; i < itemNum;i++ )
         {
