@@ -193,14 +193,6 @@ public class GameSceneStage : StageManager.Stage
 
         _setCurrentSpeedUpBtn(false);
 
-        etl = EventTriggerListener.Get(gameUI.uiSpeedUpHourBtn.gameObject);
-        etl.onDown += onSpeedUpHourBtnDown;
-        etl.onUp += onSpeedUpHourBtnUp;
-
-        etl = EventTriggerListener.Get(gameUI.uiSpeedUpMinuteBtn.gameObject);
-        etl.onDown += onSpeedUpMinuteBtnDown;
-        etl.onUp += onSpeedUpMinuteBtnUp;
-
         etl = EventTriggerListener.Get(gameUI.uiConstitution.gameObject);
         etl.onDown += _onConstitutionBtnDown;
         etl.onUp += _onUITipsBtnUp;
