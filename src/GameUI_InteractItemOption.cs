@@ -97,13 +97,13 @@ public class GameUI_InteractItemOption : MonoBehaviour, GameUI.ITabGroupItem {
             uiSubFuncBtn.anchorMin = new Vector2(0f, 0.5f);
             uiSubFuncBtn.anchorMax = new Vector2(0f, 0.5f);
             uiSubFuncBtn.pivot = new Vector2(1f, 0.5f);
-            uiSubFuncBtn.localPosition = new Vector3(30, 0.0f, 0.0f);
+            uiSubFuncBtn.anchoredPosition = new Vector2(30f, 0.0f);
         }
         else {
             uiSubFuncBtn.anchorMin = new Vector2(1f, 0.5f);
             uiSubFuncBtn.anchorMax = new Vector2(1f, 0.5f);
             uiSubFuncBtn.pivot = new Vector2(0f, 0.5f);
-            uiSubFuncBtn.localPosition = new Vector3(-30, 0.0f, 0.0f);
+            uiSubFuncBtn.anchoredPosition = new Vector2(-30f, 0.0f);
         }
     }
 
