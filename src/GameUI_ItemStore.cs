@@ -323,6 +323,7 @@ public class GameUI_ItemStore : MonoBehaviour
 		if (m_goodsPack != null) {
 			m_goodsPack.onAddItemEvent -= _onAddItem;
 			m_goodsPack.onRemoveItemEvent -= _onRemoveItem;
+			m_goodsPack.onClearEvent -= _onClearItems;
 			m_goodsPack = null;
 		}
 
