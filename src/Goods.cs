@@ -1181,10 +1181,9 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
             {
                 this.m_featureList.RemoveAt(i);
 
-                // The level is always reduced by the feature level, even for a negative feature
-                // that lowered it when added. Adding and then removing a negative feature of level
-                // 2 therefore changes the level by -4.
-                this.m_level -= feature.level;
+                // The level change made when the feature was added is undone, so removing a
+                // negative feature raises the level by its own level.
+                this.m_level -= feature.negative ? -feature.level : feature.level;
                 return true;
             }
         }
@@ -1582,7 +1581,7 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
         tag += "&";
         if (this.m_haveLightController)
         {
-            LightController lc = this.m_light.GetComponent<LightController>();
+            LightController lc = this.transform.GetComponentInChildren<Light>().GetComponent<LightController>();
             tag += "@" + lc.groupId + "@";
         }
         return tag;
@@ -1717,9 +1716,9 @@ public class Goods : Part, ICharacterUseable, IGoodsPackOwner
         // the loaded object must have the same light setup as the saved one.
         if (this.m_haveLightController)
         {
-            // _onInit sets m_light to null when a LightController is present, so this lookup
-            // depends on m_light still being set at this point.
-            LightController lc = this.m_light.GetComponent<LightController>();
+            // _onInit sets m_light to null when a LightController is present, so the child light
+            // is looked up again here.
+            LightController lc = this.transform.GetComponentInChildren<Light>().GetComponent<LightController>();
             beg0 = data.IndexOf('@') + 1;
             end0 = data.LastIndexOf('@');
             if (beg0 > -1 && end0 > beg0)
