@@ -36,10 +36,10 @@ public class GoodsExt_Trash : GoodsExt_Base
             if (m_goods.userList.Contains(GameWorld.Player) == false)
             {
                 _updateItemList();
-                // Adding 18000 rather than assigning it keeps any overshoot, so the next refresh
-                // comes 5 game hours later. A refresh put off by the player's presence simply
+                // Adding a full day rather than assigning it keeps any overshoot, so the next refresh
+                // comes at 05:00 the following game day. A refresh put off by the player's presence simply
                 // waits.
-                m_updateTimer += 18000;
+                m_updateTimer += 24*3600;
             }
         }
         else
@@ -100,6 +100,7 @@ public class GoodsExt_Trash : GoodsExt_Base
 
     protected override void _onActEnded(Action act, Character user)
     {
+        if (user != m_user) return;
         m_user = null;
         m_seekTimer = 0;
     }
