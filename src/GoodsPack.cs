@@ -601,8 +601,7 @@ public ItemGoods create(string itemId, float durableRatio = 1, int chance = 100)
     public void destroyAllItem(string itemId)
     {
         ItemGoods removeItem = null;
-        // After RemoveAt(i) the next element shifts into slot i, and i++ then skips it. Two
-        // adjacent matches leave the second one in place.
+        // After RemoveAt(i) the next element shifts into slot i, so i is stepped back to visit it.
         for (int i = 0; i < itemList.Count; i++)
         {
             if(itemList[i].itemId == itemId)
@@ -614,6 +613,7 @@ public ItemGoods create(string itemId, float durableRatio = 1, int chance = 100)
                 m_owner.onRemoveItem(removeItem);
                 _onRemoveItem(removeItem);
                 UnityEngine.Object.Destroy(removeItem.gameObject);
+                i--;
             }
         }
     }
@@ -629,9 +629,8 @@ public ItemGoods create(string itemId, float durableRatio = 1, int chance = 100)
         // Unlike create, this SetParent keeps world position, and it only resets scale afterwards.
         ig.transform.SetParent(target.m_owner.transform);
         ig.onActChangedEvent += target._onItemActChanged;
-        // The feature handler that gets reattached is this pack's, not target's. State changes
-        // therefore keep reporting to the original owner.
-        ig.onFeatureChangedEvent += _onItemStateChanged;
+        // The feature handler is reattached to target, so state changes report to the new owner.
+        ig.onFeatureChangedEvent += target._onItemStateChanged;
         ig.transform.localScale = Vector3.one;
         ig.ownerPack = target;
         target.itemList.Add(ig);
@@ -694,8 +693,9 @@ public ItemGoods create(string itemId, float durableRatio = 1, int chance = 100)
                     {
                         ig.durability -= durability;
                     }
-                    // Target weight is not refreshed after this merge.
+                    // The merge is reported to target, which refreshes its weight.
                     item.durability += durability;
+                    target._onAddItem(item, durability);
                     return;
                 }
             }
