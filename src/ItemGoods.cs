@@ -384,10 +384,11 @@ public class ItemGoods : Part, ICharacterUseable
 
         if (level >= -10)
         {
+            List<Feature> oldFeatures = features.Count > 0 ? features : null;
             // 重组特性列表
             m_level = rebuildFeatureData(level);
             // 更新特性
-            _onStateChangedUpdateFeatures(null, features);
+            _onStateChangedUpdateFeatures(oldFeatures, features);
         }
         else if (setAttribute)
         {
@@ -875,7 +876,7 @@ public class ItemGoods : Part, ICharacterUseable
             if (feature.id == featureId)
             {
                 featureList.RemoveAt(i);
-                m_level -= feature.level;
+                m_level -= feature.negative ? -feature.level : feature.level;
                 return true;
             }
         }
@@ -1168,8 +1169,8 @@ public class ItemGoods : Part, ICharacterUseable
 
         foreach (var actPart in item.state.actPartList)
         {
-            TBL_Action tblContent;
-            bool success = tblAct.TryGetValue(int.Parse(actPart.actionId), out tblContent);
+            TBL_Action tblContent = default(TBL_Action);
+            bool success = actPart.actionId != string.Empty && tblAct.TryGetValue(int.Parse(actPart.actionId), out tblContent);
             if (success)
             {
                 desc += "\n\n行为:<color=blue>" + tblContent.Name + "</color>";
@@ -1315,7 +1316,8 @@ public class ItemGoods : Part, ICharacterUseable
                 m_complete = value;
                 if (m_complete)
                     m_isMade = true;
-                _onComplete();
+                if (m_complete && m_makeInfo != null)
+                    _onComplete();
             }
         }
     }
