@@ -28,7 +28,7 @@ public class LayoutImage : MonoBehaviour {
                 {
                     space = 0;
                 }
-                obj.transform.localPosition = new Vector3( heightNow + space, Top, 0);
+                obj.transform.localPosition = new Vector3( NormalOrder ? heightNow + space : heightNow - space, Top, 0);
                 if (NormalOrder)
                 {
                     heightNow += obj.GetComponent<RectTransform>().rect.size.x + space;
