@@ -191,7 +191,7 @@ public class LifeData
     /// </summary>
     public void update(float deltaTime)
     {
-        if (_lifeTimeFlag)
+        if (_lifeTimeFlag && _lifeTimer > 0.0f)
         {
             lifeTime -= deltaTime;
         }
