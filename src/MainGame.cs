@@ -676,11 +676,11 @@ public class MainGame : StageManager
         xWrite.WriteEndElement();
 
         xWrite.Flush();
-        bytes = ms.GetBuffer();
+        bytes = ms.ToArray();
         xWrite.Close();
         ms.Close();
 
-        FileStream fs = new FileStream(filename, FileMode.OpenOrCreate);
+        FileStream fs = new FileStream(filename, FileMode.Create);
 
         bytes = Func.writeBinaryExtStr(bytes, "DataOk");
         for (int i = 0; i < bytes.Length; i++)
