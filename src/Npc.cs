@@ -355,8 +355,7 @@ public class Npc : Character
         if (feature != null)
         {
             m_featureList.Add(feature);
-            // Negative features lower m_level. removeFeature always subtracts the level, so
-            // removing a negative feature lowers the total a second time.
+            // Negative features lower m_level, and removeFeature undoes the same change.
             m_level += (feature.negative) ? -feature.level : feature.level;
             return true;
         }
@@ -371,7 +370,7 @@ public class Npc : Character
             if (feature.id == featureId)
             {
                 m_featureList.RemoveAt(i);
-                m_level -= feature.level;
+                m_level -= feature.negative ? -feature.level : feature.level;
                 return true;
             }
         }
@@ -1534,12 +1533,15 @@ public class Npc : Character
                                         argFormatRight = true;
                                     }
 
-                                    // Each entry replaces the goods list, so push and stopPush
-                                    // reach only the goods of the last entry, even though options
-                                    // are kept for every entry whose goods exist.
-                                    _targetGoodsList = GameWorldManager.instance.sceneManager.currentScene.findGoodsList(tarClassId, tarIndex);
-                                    if (_targetGoodsList.Count > 0)
+                                    // Each entry adds its goods to the list, so push and stopPush
+                                    // reach the goods of every entry whose goods exist.
+                                    List<Goods> foundGoods = GameWorldManager.instance.sceneManager.currentScene.findGoodsList(tarClassId, tarIndex);
+                                    if (foundGoods.Count > 0)
                                     {
+                                        foreach (Goods fg in foundGoods)
+                                        {
+                                            if (!_targetGoodsList.Contains(fg)) _targetGoodsList.Add(fg);
+                                        }
                                         _actOptList.Add(new ActionOption(actionString, owner, owner, new Goods.ActPart(actionString, prefer, doLong, npcStartSay, npcSaying, npcEndSay, multiple)));
                                     }
                                     else
