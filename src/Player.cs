@@ -1057,13 +1057,13 @@ public class Player : Character {
 
         // A ReviseLimit of 0 means no limit. For example, value 80, change -50, limit 50: the new
         // value would be 30, so the change becomes -30 and the value stops at 50. Note that in
-        // this case ValueReviseReal is set to oldValue - ReviseLimit, a positive number.
+        // this case ValueReviseReal is set to ReviseLimit - oldValue, a negative number.
         if (ReviseLimit != 0) {
             double oldValue = att.value;
             double newValue = (oldValue + ValueReviseReal);
             if (ValueRevise < 0) {//minus
                 if (newValue <= ReviseLimit && oldValue > ReviseLimit) {
-                    ValueReviseReal = (oldValue - ReviseLimit);
+                    ValueReviseReal = (ReviseLimit - oldValue);
                 } else if (oldValue < ReviseLimit) {
                     ValueReviseReal = 0;
                 }
@@ -1099,7 +1099,7 @@ public class Player : Character {
             double newValue = (oldValue + ValueReviseReal);
             if (ValueRevise < 0) {//minus
                 if (newValue <= ReviseLimit && oldValue > ReviseLimit) {
-                    ValueReviseReal = (oldValue - ReviseLimit);
+                    ValueReviseReal = (ReviseLimit - oldValue);
                 } else if (oldValue < ReviseLimit) {
                     ValueReviseReal = 0;
                 }
@@ -1202,13 +1202,13 @@ public class Player : Character {
 
             if (ModifyType == (int)EnumCollection.AttributeBuff.RemoveAllBuffOfSmallClass) {
                 for (int i = 0; i < BuffID.Count; i++) {
-                    removeBuff(BuffID[i], 999999, TimeOrcount);
+                    removeBuff(BuffID[i], maxLevel, TimeOrcount);
                 }
             }
 
             if (ModifyType == (int)EnumCollection.AttributeBuff.RemoveAllBuffOfBigClass) {
                 for (int i = 0; i < BuffID.Count; i++) {
-                    removeBuffsWithClass(int.Parse(BuffID[i]), 999999, TimeOrcount);
+                    removeBuffsWithClass(int.Parse(BuffID[i]), maxLevel, TimeOrcount);
                 }
             }
         } else if (ModifyType == (int)EnumCollection.AttributeBuff.SetBuffVisible) {
