@@ -11,6 +11,7 @@ public class PlayerActionController : ActionController
     /// </summary>
     private bool m_isSaid = false;
     private float m_delayTimer = 0;
+    private bool m_delayCostPaid = false;
     private bool m_checkCondition = false;
     private List<string> _keywordBuf = new List<string>();
     /// <summary>
@@ -100,6 +101,7 @@ public class PlayerActionController : ActionController
     {
         m_checkCondition = m_currentAct.check();
         m_delayTimer = 0;
+        m_delayCostPaid = false;
         _keywordBuf.Clear();
         if (m_checkCondition == false)
         {
@@ -186,7 +188,7 @@ public class PlayerActionController : ActionController
             //cycle行为
             if (m_delayTimer / 60f >= act.data.ReadyTime + act.checker.actDelayTime)
             {
-                if (act.checker.actDelayTime > 0 && act.checker as Goods.ActPart != null)
+                if (!m_delayCostPaid && act.checker.actDelayTime > 0 && act.checker as Goods.ActPart != null)
                 {//延迟执行的行为在延迟结束后还需要扣一次性消耗
                     Goods.ActPart act_part = act.checker as Goods.ActPart;
                     if (!act_part.checkConsumeItemOrMoney(true))
@@ -194,6 +196,7 @@ public class PlayerActionController : ActionController
                         stopAction(ActionEndType.ConditionFailed, true);
                         return;
                     }
+                    m_delayCostPaid = true;
                 }
 
                 if (m_checkCondition)
