@@ -20,6 +20,8 @@ public class RepeatSprite : MonoBehaviour
 
     public void init()
     {
+        // The source renderer must be enabled for its bounds to be valid.
+        _sprite.enabled = true;
         // Size before scaling; with bounds width 6 at scale 2 one tile is 3 wide.
         _spriteSize = new Vector2(_sprite.bounds.size.x / transform.localScale.x, _sprite.bounds.size.y / transform.localScale.y);
         _update();
