@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 [AddComponentMenu("场景/路面")]
@@ -69,7 +70,7 @@ public class Road : Part
                 string[] colorStr = cstr.Split(new char[] { ',' },StringSplitOptions.RemoveEmptyEntries);
                 // Expects four comma-separated floats; fewer values throw and bad numbers make
                 // float.Parse throw.
-                sr.color = new Color(float.Parse(colorStr[0]), float.Parse(colorStr[1]), float.Parse(colorStr[2]), float.Parse(colorStr[3]));
+                sr.color = new Color(float.Parse(colorStr[0], CultureInfo.InvariantCulture), float.Parse(colorStr[1], CultureInfo.InvariantCulture), float.Parse(colorStr[2], CultureInfo.InvariantCulture), float.Parse(colorStr[3], CultureInfo.InvariantCulture));
             }
         }
     }
@@ -81,10 +82,10 @@ public class Road : Part
         SpriteRenderer sr = GetComponent<SpriteRenderer>();
         if (sr != null)
         {
-            bd.tag += sr.color.r;
-            bd.tag += "," + sr.color.g;
-            bd.tag += "," + sr.color.b;
-            bd.tag += "," + sr.color.a;
+            bd.tag += sr.color.r.ToString(CultureInfo.InvariantCulture);
+            bd.tag += "," + sr.color.g.ToString(CultureInfo.InvariantCulture);
+            bd.tag += "," + sr.color.b.ToString(CultureInfo.InvariantCulture);
+            bd.tag += "," + sr.color.a.ToString(CultureInfo.InvariantCulture);
         }
         bd.tag += "^";
     }
