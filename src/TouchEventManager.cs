@@ -170,8 +170,10 @@ public class TouchEventManager : MonoBehaviour {
         if (GetComponent<GameSceneMaker>() != null) {
             return false;
         }
-        if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended) {
-            if (!EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) {
+        if (Input.touchCount > 0) {
+            TouchPhase phase = Input.GetTouch(0).phase;
+            // A gesture that began on the scene ends here even when lifted over a UI element.
+            if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) {
                 return true;
             }
         }
