@@ -51,7 +51,11 @@ public class UIFadeInOutController : MonoBehaviour
 
 	void OnGUI()
 	{
-		// Ticks from OnGUI, which can run several times a frame, each adding the full frame time.
+		// Ticks from OnGUI only on the repaint event, so the frame time is added once a frame.
+		if (Event.current.type != UnityEngine.EventType.Repaint)
+		{
+			return;
+		}
 		float timePerFrame = Time.deltaTime;
 
 		switch(m_state)

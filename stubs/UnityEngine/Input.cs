@@ -1,4 +1,4 @@
-// Stand-in for Unity: Time (fixed step set by the host) and Input (answers what the host fed this frame).
+// Stand-in for Unity: Time (fixed step set by the host), Input (answers what the host fed this frame) and the GUI event.
 using System;
 using System.Collections.Generic;
 
@@ -31,6 +31,15 @@ namespace UnityEngine
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
         RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
         Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum EventType { Repaint }
+
+    // The GUI event of the stand-in's one OnGUI pass a frame, which is the repaint.
+    public class Event
+    {
+        public static Event current { get; } = new Event();
+        public EventType type { get { return EventType.Repaint; } }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
