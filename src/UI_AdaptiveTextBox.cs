@@ -141,17 +141,22 @@ public class UI_AdaptiveTextBox : MonoBehaviour
 		{
 			totalH += t.preferredHeight;
 		}
-		// Adds bottom padding to the summed heights; top padding and spacing are not counted.
-		totalH += paddingBottom;
+		// Adds padding and spacing to the summed heights.
+		totalH += paddingTop + paddingBottom;
+		if (lis.Length > 1)
+		{
+			totalH += m_layoutGroup.spacing * (lis.Length - 1);
+		}
 		if (totalH < minHeight)
 		{
 			// resize bottom padding
-			m_layoutGroup.padding.bottom = (int)(minHeight - totalH) + 1;
+			m_layoutGroup.padding.bottom = paddingBottom + (int)(minHeight - totalH) + 1;
 		}
 		else
 		{
 			// init bottom padding
 			m_layoutGroup.padding.bottom = paddingBottom;
 		}
+		LayoutRebuilder.MarkLayoutForRebuild(m_rt);
 	}
 }

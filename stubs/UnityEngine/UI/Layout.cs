@@ -39,6 +39,11 @@ namespace UnityEngine.UI
         public FitMode verticalFit = FitMode.Unconstrained;
     }
 
+    public static class LayoutRebuilder
+    {
+        public static void MarkLayoutForRebuild(RectTransform layoutRoot) { }
+    }
+
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution = new Vector2(800, 600);
