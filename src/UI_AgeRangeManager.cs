@@ -45,8 +45,11 @@ public class UI_AgeRangeManager : MonoBehaviour {
             uiTextFrom.text != string.Empty && uiTextTo.text == string.Empty) {
             return false;
         }
-        int from = int.Parse(uiTextFrom.text);
-        int to = int.Parse(uiTextTo.text);
+        int from;
+        int to;
+        if (!int.TryParse(uiTextFrom.text, out from) || !int.TryParse(uiTextTo.text, out to)) {
+            return false;
+        }
         // Ages must start at 1 or more and the range must not be reversed. For example, 5 to 5 is
         // valid and 6 to 5 is not.
         if (from <= 0 || to < from) {
