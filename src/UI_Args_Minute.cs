@@ -11,8 +11,8 @@ public class UI_Args_Minute : UI_Args_InputField {
     // Update is called once per frame
     void Update() {
         if(this.uiInput.text != string.Empty) {
-            int value = int.Parse(this.uiInput.text);
-            if(value > 59 || value < 0) {
+            int value;
+            if(!int.TryParse(this.uiInput.text, out value) || value > 59 || value < 0) {
                 this.uiInput.text = string.Empty;
             }
         }
