@@ -296,7 +296,7 @@ public class UI_Mover : MonoBehaviour {
 				{
 					callBack.callBackDel();
 				}
-				else if (callBack.dist >= oldDistFactor && callBack.falg == false)
+				else if (callBack.dist <= newDistFactor && callBack.falg == false)
 				{
 					callBack.callBackDel();
 					callBack.falg = true;
@@ -315,7 +315,7 @@ public class UI_Mover : MonoBehaviour {
 				{
 					callBack.callBackDel();
 				}
-				else if (callBack.dist >= oldDistFactor && callBack.falg == false)
+				else if (callBack.dist <= newDistFactor && callBack.falg == false)
 				{
 					callBack.callBackDel();
 					callBack.falg = true;
