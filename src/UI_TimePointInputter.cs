@@ -16,12 +16,12 @@ public class UI_TimePointInputter : MonoBehaviour {
     }
 
     /// <summary>
-    /// Typed values are clamped to 0–23 and 0–59 every frame; text that is not a whole number makes
-    /// int.Parse throw.
+    /// Typed values are clamped to 0–23 and 0–59 every frame; text that is not a whole number is
+    /// left as typed.
     /// </summary>
     void Update() {
-        if (uiHour.text != string.Empty) {
-            int hour = int.Parse(uiHour.text);
+        int hour;
+        if (uiHour.text != string.Empty && int.TryParse(uiHour.text, out hour)) {
             if (hour < 0) {
                 uiHour.text = "0";
             } else if (hour > 23) {
@@ -29,8 +29,8 @@ public class UI_TimePointInputter : MonoBehaviour {
             }
         }
 
-        if (uiMinute.text != string.Empty) {
-            int minute = int.Parse(uiMinute.text);
+        int minute;
+        if (uiMinute.text != string.Empty && int.TryParse(uiMinute.text, out minute)) {
             if (minute < 0) {
                 uiMinute.text = "0";
             } else if (minute > 59) {
