@@ -16,29 +16,29 @@ public class UI_Args_TimeRange : MonoBehaviour, IArgsInputter {
     /// </summary>
     void Update() {
         if(this.uiFromHour.text != string.Empty) {
-            int value = int.Parse(this.uiFromHour.text);
-            if(value > 23 || value < 0) {
+            int value;
+            if(!int.TryParse(this.uiFromHour.text, out value) || value > 23 || value < 0) {
                 this.uiFromHour.text = string.Empty;
             }
         }
 
         if(this.uiFromMinute.text != string.Empty) {
-            int value = int.Parse(this.uiFromMinute.text);
-            if(value > 59 || value < 0) {
+            int value;
+            if(!int.TryParse(this.uiFromMinute.text, out value) || value > 59 || value < 0) {
                 this.uiFromMinute.text = string.Empty;
             }
         }
 
         if(this.uiToHour.text != string.Empty) {
-            int value = int.Parse(this.uiToHour.text);
-            if(value > 23 || value < 0) {
+            int value;
+            if(!int.TryParse(this.uiToHour.text, out value) || value > 23 || value < 0) {
                 this.uiToHour.text = string.Empty;
             }
         }
 
         if(this.uiToMinute.text != string.Empty) {
-            int value = int.Parse(this.uiToMinute.text);
-            if(value > 59 || value < 0) {
+            int value;
+            if(!int.TryParse(this.uiToMinute.text, out value) || value > 59 || value < 0) {
                 this.uiToMinute.text = string.Empty;
             }
         }
