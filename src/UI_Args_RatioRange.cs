@@ -26,8 +26,10 @@ public class UI_Args_RatioRange : MonoBehaviour, IArgsInputter {
         if(this.uiTo.text == string.Empty) {
             this.uiTo.text = "0";
         }
-        int from = int.Parse(this.uiFrom.text);
-        int to = int.Parse(this.uiTo.text);
+        int from, to;
+        if(!int.TryParse(this.uiFrom.text, out from) || !int.TryParse(this.uiTo.text, out to)) {
+            return;
+        }
 
         if(to > 100) {
             this.uiTo.text = "100";
@@ -38,7 +40,8 @@ public class UI_Args_RatioRange : MonoBehaviour, IArgsInputter {
     }
 
     public virtual bool check() {
-        if(uiFrom.text == string.Empty || uiTo.text == string.Empty || int.Parse(uiFrom.text) > int.Parse(uiTo.text)) {
+        int from, to;
+        if(!int.TryParse(uiFrom.text, out from) || !int.TryParse(uiTo.text, out to) || from > to) {
             return false;
         }
         return true;
