@@ -58,7 +58,7 @@ public class SkillUI : MonoBehaviour
         for (int i = 0; i < sk.level; i++)
         {
             GameObject newStar = Instantiate(this.star);
-            newStar.transform.SetParent(star.transform);
+            newStar.transform.SetParent(star.transform, false);
         }
         Slider expBar = item.FindChild("UI_Slider_ExpBar").GetComponent<Slider>();
         // Fraction of the current level filled; a nextMaxExp of 0 gives infinity or NaN.
