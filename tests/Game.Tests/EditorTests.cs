@@ -135,4 +135,34 @@ public class EditorTests
         }
         finally { server.stop(); }
     }
+
+    // A lone '-', which an integer field lets through, throws nothing: the weight goes back to 1, a time range's hour
+    // is cleared, and Ctrl+S refuses the age range with its tip.
+    [Fact]
+    public void MinusSignAloneIsNotANumber()
+    {
+        var server = new CommunityServer();
+        Protocol.url = server.start(0);
+        try
+        {
+            using (new MainScene())
+            {
+                LoginManager lm = newEvent(server);
+                type("uiWeight", "-");
+                Assert.Equal("1", lm.uiEventEditor.uiWeight.text);
+                MainScene.click("uiSetCondInfoBtn");
+                MainScene.click("AddTimeRangeBtn");
+                type("uiFromHour", "-");
+                Assert.Equal("", StandIn.findActive("uiFromHour").GetComponent<InputField>().text);
+                type("uiTextFrom", "-");
+                type("uiTextTo", "6");
+                StandIn.pressKey(KeyCode.LeftControl);
+                StandIn.pressKey(KeyCode.S);
+                StandIn.frame();
+                Assert.Equal("年龄段输入不完整!", lm.uiTips.uiText.text);
+                Assert.Empty(StandIn.exceptions);
+            }
+        }
+        finally { server.stop(); }
+    }
 }
