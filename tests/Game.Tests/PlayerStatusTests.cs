@@ -82,4 +82,39 @@ public class PlayerStatusTests
             Assert.Empty(StandIn.exceptions);
         }
     }
+
+    // A lowering that crosses its limit stops at the limit: 体质 500 lowered by 300 with the limit at 400 ends at 400.
+    [Fact]
+    public void LoweringStopsAtItsLimit()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            Player player = GameWorldManager.instance.player;
+            MainScene.command("体质 500");
+            player.reviseGrade(player.info.Constitution, -300, 400, 0, 0, "", 0, null, false, false);
+            Assert.Equal(400, player.info.Constitution.value);
+        }
+    }
+
+    // A day's growth does not reward overeating: with nutrition at three times the need the constitution grows no
+    // more than at twice the need, where the gain bottoms out.
+    [Fact]
+    public void OvereatingGrowsNoMoreThanTwiceTheNeed()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            Player player = GameWorldManager.instance.player;
+            System.Func<double, double> dayGain = times =>
+            {
+                MainScene.command("体质 500");
+                player.info.Exercise.value = 0;
+                player.info.Nutrition.value = times * player.info.NeedNutrition.value;
+                player.ontimeUpdater.onDayUpdate(1);
+                return player.info.Constitution.value - 500;
+            };
+            Assert.Equal(dayGain(2), dayGain(3));
+        }
+    }
 }
