@@ -52,6 +52,7 @@ public class ItemUseTests
         {
             takeOrangeAndOpenPack();
             Player player = GameWorldManager.instance.player;
+            MainScene.command("体质 500");
             double constitution = player.info.Constitution.value;
             MainScene.click("uiOptFrame", 5);
             MainScene.click("ActOption(Clone)", 100);

@@ -72,6 +72,7 @@ public class TravelTests
         using (new MainScene())
         {
             MainScene.newGame();
+            MainScene.command("魅力 500");
             double charisma = GameWorldManager.instance.player.info.Charisma.value;
             MainScene.command("绘画 150", 0);
             StandIn.pressKey(KeyCode.S);
