@@ -295,23 +295,23 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 		// Quick mode scans user and workbench items instead of a chosen material set.
 		case State.QuickReady:
 		{
-			List<ItemGoods> list = new List<ItemGoods>(m_userPack.itemList);
+			List<ItemGoods> packItems = new List<ItemGoods>(m_userPack.itemList);
 			if (m_workbenchPack != null)
 			{
-				list.AddRange(m_workbenchPack.itemList);
+				packItems.AddRange(m_workbenchPack.itemList);
 			}
 			foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> mainConsumeItem in m_formulaData.mainConsumeItemList)
 			{
-				bool flag3 = false;
-				foreach (ItemGoods item3 in list)
+				bool found = false;
+				foreach (ItemGoods candidate in packItems)
 				{
-					if (_checkMaterialItem(item3, mainConsumeItem.Values, true))
+					if (_checkMaterialItem(candidate, mainConsumeItem.Values, true))
 					{
-						flag3 = true;
+						found = true;
 						break;
 					}
 				}
-				if (!flag3)
+				if (!found)
 				{
 					return false;
 				}
@@ -320,9 +320,9 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 			// empty.
 			if (m_formulaData.makeType == ItemFormulaData.MakeType.Revise)
 			{
-				foreach (ItemGoods item4 in list)
+				foreach (ItemGoods candidate in packItems)
 				{
-					if (m_formulaData.resultList_reviseInfo.itemId == item4.itemId && (m_formulaData.resultList_reviseInfo.state == string.Empty || m_formulaData.resultList_reviseInfo.state == item4.stateIndexName))
+					if (m_formulaData.resultList_reviseInfo.itemId == candidate.itemId && (m_formulaData.resultList_reviseInfo.state == string.Empty || m_formulaData.resultList_reviseInfo.state == candidate.stateIndexName))
 					{
 						return true;
 					}
@@ -332,10 +332,10 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 			break;
 		}
 		case State.Ready:
-			foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> mainConsumeItem2 in m_formulaData.mainConsumeItemList)
+			foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> mainConsumeItem in m_formulaData.mainConsumeItemList)
 			{
 				bool flag = false;
-				foreach (ItemFormulaData.ConsumeItemInfo value in mainConsumeItem2.Values)
+				foreach (ItemFormulaData.ConsumeItemInfo value in mainConsumeItem.Values)
 				{
 					if (m_materialDict.ContainsKey(value.itemId) && m_materialDict[value.itemId] != null)
 					{
@@ -361,32 +361,32 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 			{
 				break;
 			}
-			List<ItemGoods> list2 = new List<ItemGoods>(m_userPack.itemList);
+			List<ItemGoods> packItems = new List<ItemGoods>(m_userPack.itemList);
 			if (m_workbenchPack != null)
 			{
-				list2.AddRange(m_workbenchPack.itemList);
+				packItems.AddRange(m_workbenchPack.itemList);
 			}
-			foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> mainConsumeItem3 in m_formulaData.mainConsumeItemList)
+			foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> mainConsumeItem in m_formulaData.mainConsumeItemList)
 			{
-				bool flag2 = false;
-				foreach (ItemGoods item2 in list2)
+				bool found = false;
+				foreach (ItemGoods candidate in packItems)
 				{
-					if (_checkMaterialItem(item2, mainConsumeItem3.Values, true))
+					if (_checkMaterialItem(candidate, mainConsumeItem.Values, true))
 					{
-						flag2 = true;
+						found = true;
 						break;
 					}
 				}
-				if (!flag2)
+				if (!found)
 				{
 					return false;
 				}
 			}
 			if (m_formulaData.makeType == ItemFormulaData.MakeType.Revise)
 			{
-				foreach (ItemGoods item5 in list2)
+				foreach (ItemGoods candidate in packItems)
 				{
-					if (m_formulaData.resultList_reviseInfo.itemId == item5.itemId && (m_formulaData.resultList_reviseInfo.state == string.Empty || m_formulaData.resultList_reviseInfo.state == item5.stateIndexName))
+					if (m_formulaData.resultList_reviseInfo.itemId == candidate.itemId && (m_formulaData.resultList_reviseInfo.state == string.Empty || m_formulaData.resultList_reviseInfo.state == candidate.stateIndexName))
 					{
 						return true;
 					}
@@ -455,11 +455,11 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 		}
 		foreach (Dictionary<string, ItemFormulaData.ConsumeItemInfo> subConsumeItem in m_formulaData.subConsumeItemList)
 		{
-			foreach (KeyValuePair<string, ItemGoods> material2 in m_materialDict)
+			foreach (KeyValuePair<string, ItemGoods> material in m_materialDict)
 			{
-				if (subConsumeItem.ContainsKey(material2.Key))
+				if (subConsumeItem.ContainsKey(material.Key))
 				{
-					material2.Value.durability -= subConsumeItem[material2.Key].durabilityLoss;
+					material.Value.durability -= subConsumeItem[material.Key].durabilityLoss;
 				}
 			}
 		}
@@ -483,38 +483,38 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 		}
 		else
 		{
-			List<int> list = new List<int>();
-			List<ItemFormulaData.ResultItem> list2 = new List<ItemFormulaData.ResultItem>();
+			List<int> weights = new List<int>();
+			List<ItemFormulaData.ResultItem> results = new List<ItemFormulaData.ResultItem>();
 			foreach (ItemFormulaData.ResultItem resultItem in m_formulaData.resultList_Item)
 			{
-				list2.Add(resultItem);
-				list.Add(resultItem.weight);
+				results.Add(resultItem);
+				weights.Add(resultItem.weight);
 			}
-			ItemFormulaData.ResultItem resultItem2 = Func.Random(list2, list);
+			ItemFormulaData.ResultItem picked = Func.Random(results, weights);
 			// Durability is already spent at this point, so an empty result still costs the
 			// materials.
-			if (resultItem2.itemId == string.Empty)
+			if (picked.itemId == string.Empty)
 			{
 				return null;
 			}
-			ItemData itemData = ItemFactory.instance.getItemData(resultItem2.itemId);
+			ItemData itemData = ItemFactory.instance.getItemData(picked.itemId);
 			if (m_formulaData.onceMake)
 			{
 				itemGoods = m_userPack.create(itemData, getMakeLv(m_qualityRate), true);
-				itemGoods.usageRate = resultItem2.usageRate;
+				itemGoods.usageRate = picked.usageRate;
 			}
 			else
 			{
 				// Long crafts create the item at level 0 and unfinished; quality is held in
 				// makeInfo until completion.
 				itemGoods = m_userPack.create(itemData, 0, false);
-				itemGoods.usageRate = resultItem2.usageRate;
+				itemGoods.usageRate = picked.usageRate;
 				m_state = GameItemMakeAction.State.Making;
 				m_makeInfo = new GameItemMakeInfo();
 				m_makeInfo.setOwner(itemGoods);
 				m_makeInfo.formula = m_formulaData;
 				m_makeInfo.qualityRatio = m_qualityRate;
-				m_makeInfo.initUsageRate = resultItem2.usageRate;
+				m_makeInfo.initUsageRate = picked.usageRate;
 				// Speed is the fraction of the craft done per time unit, e.g. make time 50 gives
 				// 0.02.
 				m_makeInfo.makeSpeed = 1.0 / m_makeTime;
@@ -539,9 +539,9 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 		m_materialConsumeAddRate = 0.0;
 		m_features.Clear();
 		m_skillLvDict.Clear();
-		foreach (KeyValuePair<string, int> item2 in m_initSkillLv)
+		foreach (KeyValuePair<string, int> initSkill in m_initSkillLv)
 		{
-			m_skillLvDict[item2.Key] = item2.Value;
+			m_skillLvDict[initSkill.Key] = initSkill.Value;
 		}
 		foreach (ItemGoods value in m_materialDict.Values)
 		{
@@ -575,15 +575,15 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 			int level = m_player.skillManager.skillDict[skillInfo.skillName].level;
 			// Skill bonus scales linearly from the required level to the cap, e.g. need 2, cap 6,
 			// player 4 gives 0.5 of the quality and time bonus.
-			double num = (double)skillInfo.makeQualityReviseMaxLevel - (double)skillInfo.skillLevel;
-			double num2 = (double)((level <= skillInfo.makeQualityReviseMaxLevel) ? level : skillInfo.makeQualityReviseMaxLevel) - (double)skillInfo.skillLevel;
-			double num3 = 0.0;
-			if (num2 > 0.0 && num > 0.0)
+			double levelSpan = (double)skillInfo.makeQualityReviseMaxLevel - (double)skillInfo.skillLevel;
+			double levelsAboveNeed = (double)((level <= skillInfo.makeQualityReviseMaxLevel) ? level : skillInfo.makeQualityReviseMaxLevel) - (double)skillInfo.skillLevel;
+			double bonusRatio = 0.0;
+			if (levelsAboveNeed > 0.0 && levelSpan > 0.0)
 			{
-				num3 = num2 / num;
+				bonusRatio = levelsAboveNeed / levelSpan;
 			}
-			m_qualityRate += (double)skillInfo.makeQualityRatio * num3;
-			m_makeTime -= (double)skillInfo.makeTimeRevise * num3;
+			m_qualityRate += (double)skillInfo.makeQualityRatio * bonusRatio;
+			m_makeTime -= (double)skillInfo.makeTimeRevise * bonusRatio;
 		}
 		// Make time never goes below the formula's fastest time; quality is kept within 0..100.
 		if (m_makeTime < (double)m_formulaData.fastestMakeTime)
@@ -612,40 +612,40 @@ public class GameItemMakeAction : GameLogic.IActionChecker
 	public static int getMakeLv(double qualityRate)
 	{
 		qualityRate /= 2.0;
-		List<double> list = new List<double>
+		List<double> lowQualityWeights = new List<double>
 		{
 			0.0, 365.0, 280.0, 150.0, 100.0, 30.0, 25.0, 20.0, 15.0, 10.0,
 			5.0
 		};
-		List<double> list2 = new List<double>
+		List<double> highQualityWeights = new List<double>
 		{
 			0.0, 10.0, 20.0, 30.0, 40.0, 150.0, 250.0, 200.0, 150.0, 100.0,
 			50.0
 		};
-		List<double> list3 = new List<double>();
-		for (int i = 0; i < list.Count; i++)
+		List<double> weights = new List<double>();
+		for (int i = 0; i < lowQualityWeights.Count; i++)
 		{
-			double num = (list2[i] - list[i]) * qualityRate / 100.0 + list[i];
-			list3.Add(num);
+			double weight = (highQualityWeights[i] - lowQualityWeights[i]) * qualityRate / 100.0 + lowQualityWeights[i];
+			weights.Add(weight);
 		}
-		double num2 = 0.0;
-		foreach (double item in list3)
+		double total = 0.0;
+		foreach (double item in weights)
 		{
-			num2 += item;
+			total += item;
 		}
 		// Sampled as float, so the total can be rounded slightly; a leftover after the loop
 		// returns the count.
-		double num3 = Random.Range(0f, (float)num2);
-		int num4 = 0;
-		foreach (double item2 in list3)
+		double roll = Random.Range(0f, (float)total);
+		int level = 0;
+		foreach (double levelWeight in weights)
 		{
-			num3 -= item2;
-			if (num3 <= 0.0)
+			roll -= levelWeight;
+			if (roll <= 0.0)
 			{
-				return num4;
+				return level;
 			}
-			num4++;
+			level++;
 		}
-		return num4;
+		return level;
 	}
 }
