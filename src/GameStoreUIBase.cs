@@ -14,7 +14,7 @@ public class GameStoreUIBase : MonoBehaviour
 	protected const float maxZoomRate = 1.12f;
 	
 	/// <summary>
-	/// Items per page; the helpers below hard-code 8 instead of using this constant.
+	/// Items per page; the paging helpers below split by it.
 	/// </summary>
 	private const int onePageItemSpaceNum = 8;
 	private CanvasScaler m_canvasScaler;
@@ -82,15 +82,15 @@ public class GameStoreUIBase : MonoBehaviour
 	{
 		result.Clear();
 		// Per-page item counts, e.g. 19 -> [8, 8, 3]; 0 gives an empty list.
-		int num = count / 8;
-		int num2 = count % 8;
-		for (int i = 0; i < num; i++)
+		int fullPages = count / onePageItemSpaceNum;
+		int remainder = count % onePageItemSpaceNum;
+		for (int i = 0; i < fullPages; i++)
 		{
-			result.Add(8);
+			result.Add(onePageItemSpaceNum);
 		}
-		if (num2 > 0)
+		if (remainder > 0)
 		{
-			result.Add(num2);
+			result.Add(remainder);
 		}
 	}
 
@@ -100,26 +100,26 @@ public class GameStoreUIBase : MonoBehaviour
 	protected void _buildItemList<T>(List<T> source, ref List<List<T>> result)
 	{
 		result.Clear();
-		int num = source.Count / 8;
-		int num2 = source.Count % 8;
-		int num3 = 0;
-		for (int i = 0; i < num; i++)
+		int fullPages = source.Count / onePageItemSpaceNum;
+		int remainder = source.Count % onePageItemSpaceNum;
+		int next = 0;
+		for (int i = 0; i < fullPages; i++)
 		{
-			List<T> list = new List<T>();
-			for (int k = 0; k < 8; k++)
+			List<T> page = new List<T>();
+			for (int k = 0; k < onePageItemSpaceNum; k++)
 			{
-				list.Add(source[num3++]);
+				page.Add(source[next++]);
 			}
-			result.Add(list);
+			result.Add(page);
 		}
-		if (num2 > 0)
+		if (remainder > 0)
 		{
-			List<T> list2 = new List<T>();
-			for (int j = 0; j < num2; j++)
+			List<T> lastPage = new List<T>();
+			for (int j = 0; j < remainder; j++)
 			{
-				list2.Add(source[num3++]);
+				lastPage.Add(source[next++]);
 			}
-			result.Add(list2);
+			result.Add(lastPage);
 		}
 	}
 
