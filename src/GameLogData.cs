@@ -46,14 +46,13 @@ public class GameLogData
 	/// </summary>
 	public void setAttributeData(int age, string name, string value)
 	{
-		Dictionary<string, string> value2 = null;
-		if (!attributeDict.TryGetValue(age, out value2))
+		Dictionary<string, string> bucket;
+		if (!attributeDict.TryGetValue(age, out bucket))
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			attributeDict[age] = dictionary;
-			value2 = dictionary;
+			bucket = new Dictionary<string, string>();
+			attributeDict[age] = bucket;
 		}
-		value2[name] = value;
+		bucket[name] = value;
 	}
 
 	/// <summary>
@@ -69,23 +68,23 @@ public class GameLogData
 		{
 			bw.Write(item.Key);
 			bw.Write(item.Value.Count);
-			foreach (KeyValuePair<string, string> item2 in item.Value)
+			foreach (KeyValuePair<string, string> entry in item.Value)
 			{
-				bw.Write(item2.Key);
-				bw.Write(item2.Value);
+				bw.Write(entry.Key);
+				bw.Write(entry.Value);
 			}
 		}
 		bw.Write(objectiveDict.Count);
-		foreach (KeyValuePair<string, int> item3 in objectiveDict)
+		foreach (KeyValuePair<string, int> objective in objectiveDict)
 		{
-			bw.Write(item3.Key);
-			bw.Write(item3.Value);
+			bw.Write(objective.Key);
+			bw.Write(objective.Value);
 		}
 		bw.Write(eventDict.Count);
-		foreach (KeyValuePair<string, string> item4 in eventDict)
+		foreach (KeyValuePair<string, string> evt in eventDict)
 		{
-			bw.Write(item4.Key);
-			bw.Write(item4.Value);
+			bw.Write(evt.Key);
+			bw.Write(evt.Value);
 		}
 	}
 
@@ -100,13 +99,12 @@ public class GameLogData
 		int num = br.ReadInt32();
 		for (int i = 0; i < num; i++)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			attributeDict[br.ReadInt32()] = dictionary;
-			Dictionary<string, string> value = dictionary;
-			int num2 = br.ReadInt32();
-			for (int j = 0; j < num2; j++)
+			Dictionary<string, string> bucket = new Dictionary<string, string>();
+			attributeDict[br.ReadInt32()] = bucket;
+			int entryCount = br.ReadInt32();
+			for (int j = 0; j < entryCount; j++)
 			{
-				value.Add(br.ReadString(), br.ReadString());
+				bucket.Add(br.ReadString(), br.ReadString());
 			}
 		}
 		num = br.ReadInt32();
