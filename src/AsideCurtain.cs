@@ -122,7 +122,7 @@ public class AsideCurtain : MonoBehaviour
 		// Added text starts transparent and becomes visible only through the fade-in.
 		cr.a = 0.0f;
 		text.color = cr;
-		(text.rectTransform as RectTransform).SetParent(this.transform, false);
+		text.rectTransform.SetParent(this.transform, false);
 		
 		m_objList.Add(text.gameObject);
 	}

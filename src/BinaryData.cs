@@ -140,7 +140,7 @@ public abstract class BinaryData {
             BinaryReader br = new BinaryReader(new MemoryStream(data));
             T d;
             var obj = (new T()).Read(br) as T;
-            d = (T)obj;
+            d = obj;
             br.Close();
             return d;
         }

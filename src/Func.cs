@@ -495,7 +495,7 @@ public static class Func
         if (allLine >= 1)
         {
             size.x = (maxNumOfLine - 1) * spacing;
-            size.y = (int)(allLine - 1) * spacing;
+            size.y = (allLine - 1) * spacing;
         }
         else
         {
