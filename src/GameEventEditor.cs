@@ -215,7 +215,7 @@ public class GameEventEditor : GameEditorBase {
         // later, is hooked to _onMethodBtnCreate so each new node button gets the default method
         // block dictionary.
         if (uiResultInput is UI_ResultManagerEx) {
-            (uiResultInput as UI_ResultManagerEx).uiDefaultEditor.uiFunc.uiCreateBtn.onCreateEvent += _onMethodBtnCreate;
+            uiResultInput.uiDefaultEditor.uiFunc.uiCreateBtn.onCreateEvent += _onMethodBtnCreate;
         }
         // Result and condition groups are created at runtime, so their own create buttons are
         // hooked when each group is made, not here.
@@ -548,9 +548,7 @@ public class GameEventEditor : GameEditorBase {
         }
         Texture2D texture = new Texture2D(width, height);
         texture.LoadImage(data);
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-
-        return sprite;
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
     /// <summary>
     /// 保存当前事件。
