@@ -32,8 +32,7 @@ namespace GameLogic
 
             public IndexNode<ILogicObject> createIndexNode()
             {
-                IndexNode<ILogicObject> node = new IndexNode<ILogicObject>("选项", this);
-                return node;
+                return new IndexNode<ILogicObject>("选项", this);
             }
         }
 
@@ -308,8 +307,7 @@ namespace GameLogic
         public static FunctionEntry buildFunctionEntry(string logicObjName, string funcName, string valueStr)
         {
             ILogicObject logicObject = instance._logicObjectDist[logicObjName];
-            FunctionEntry entry = new FunctionEntry(false, logicObject.createIndexNode(), funcName, valueStr);
-            return entry;
+            return new FunctionEntry(false, logicObject.createIndexNode(), funcName, valueStr);
         }
 
         public static ConditionEntry buildConditionEntry(List<string> paths, string condName, string valueStr)
@@ -331,8 +329,7 @@ namespace GameLogic
         public static ConditionEntry buildConditionEntry(string logicObjName, string condName, string valueStr)
         {
             ILogicObject logicObject = instance._logicObjectDist[logicObjName];
-            ConditionEntry entry = new ConditionEntry(false, logicObject.createIndexNode(), condName, valueStr);
-            return entry;
+            return new ConditionEntry(false, logicObject.createIndexNode(), condName, valueStr);
         }
 
         #endregion
