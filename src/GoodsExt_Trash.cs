@@ -16,8 +16,8 @@ public class GoodsExt_Trash : GoodsExt_Base
     protected override void _onInit()
     {
         //--添加动作部件
-        _addAction(5, 99);
-        _addAction(6, 0);
+        _addAction(SpecialActId.Trash, 99);
+        _addAction(SpecialActId.SeekTrash, 0);
         var gt = GameWorldManager.instance.gameTime;
         // This counts down to 05:00 game time (18000 s). If 05:00 has already passed today, it
         // rolls to tomorrow; for example, at 07:30 it is 18000 − 27000 + 86400 = 77400.
