@@ -29,7 +29,7 @@ public class Gateway : Goods
         }
         // Every gateway offers one action whose id is 1000000; the offset is removed again when
         // the action starts or ends.
-        m_actOptionList.Add(new ActionOption(1000000.ToString(), this, this, new ActPart(1000000.ToString(), 0, false, String.Empty, String.Empty, String.Empty, 0)));
+        m_actOptionList.Add(new ActionOption(((int)ActionId.LeaveScene).ToString(), this, this, new ActPart(((int)ActionId.LeaveScene).ToString(), 0, false, String.Empty, String.Empty, String.Empty, 0)));
     }
 	
 	// Update is called once per frame
@@ -87,7 +87,7 @@ public class Gateway : Goods
             user.currentEnterGoods = null;
             // Action ids are offset by 1000000, so subtracting it recovers the target scene id,
             // e.g. 1000003 gives scene 3.
-            user.leaveScene(GameWorldManager.instance.sceneManager.findScene(act.data.ActionId - 1000000));
+            user.leaveScene(GameWorldManager.instance.sceneManager.findScene(act.data.ActionId - GameScene.actIdFlag));
         }
         else
         {
@@ -99,7 +99,7 @@ public class Gateway : Goods
     {
         if (user is Player)//player是从传送门离开的
         {
-            GameMap.instance.move(act.data.ActionId - 1000000, true);
+            GameMap.instance.move(act.data.ActionId - GameScene.actIdFlag, true);
         }
     }
     
