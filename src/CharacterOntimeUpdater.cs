@@ -189,7 +189,7 @@ public class CharacterOntimeUpdater {
 
 
         //生存需求
-        if (attr.Hunger.grade <= 1)
+        if (attr.Hunger.grade <= (int)HungerLevel.VeryHungry)
         {
             attr.Survival.addValue(-0.05 * gameDeltaTime, true);
         }
@@ -207,7 +207,7 @@ public class CharacterOntimeUpdater {
         {
             attr.Happiness.addValue(-0.05 * gameDeltaTime, true);
         }
-        if (attr.Feeling.grade <= 1)
+        if (attr.Feeling.grade <= (int)FeelingLevel.VeryFeeling)
         {
             attr.Happiness.addValue(-0.05 * gameDeltaTime, true);
         }

@@ -12,7 +12,7 @@ public class GameAsideDeath : GameAside {
     {
         cause.text = string.Empty;
         Player player = GameWorld.Player;
-        if(player.info.Hunger.grade <= 2d)
+        if(player.info.Hunger.grade <= (int)HungerLevel.Hungry)
         {
             cause.text += "饥饿";
         }
@@ -22,7 +22,7 @@ public class GameAsideDeath : GameAside {
                 cause.text += ", ";
             cause.text += "疲劳";
         }
-        if(player.info.Clean.grade <= 2d)
+        if(player.info.Clean.grade <= (int)CleanLevel.Unclean)
         {
             if (cause.text != string.Empty)
                 cause.text += ", ";
