@@ -1487,12 +1487,11 @@ public class Npc : Character
                     string npcSaying = string.Empty;
                     string npcEndSay = string.Empty; 
                     double multiple = 0;
-                    bool argFormatRight = false;
+                    bool argFormatWrong = false;
                     // AddAction entries are separated by ';', and each has fields separated by
                     // ','. classId and index are required integers, and the action string must not
                     // be empty. Optional fields that fail to parse fall back to their defaults,
-                    // and "null" empties a say field. argFormatRight marks an error to log despite
-                    // its name.
+                    // and "null" empties a say field.
                     if (options.Length > 0 && int.TryParse(options[0], out tarClassId))
                     {
                         if (options.Length > 1 && int.TryParse(options[1], out tarIndex))
@@ -1505,12 +1504,12 @@ public class Npc : Character
                                     if (options.Length > 3 && !int.TryParse(options[3], out prefer))
                                     {
                                         prefer = 0;
-                                        argFormatRight = true;
+                                        argFormatWrong = true;
                                     }
                                     if (options.Length > 4 && !bool.TryParse(options[4], out doLong))
                                     {
                                         doLong = false;
-                                        argFormatRight = true;
+                                        argFormatWrong = true;
                                     }
                                     if (options.Length > 5)
                                     {
@@ -1530,7 +1529,7 @@ public class Npc : Character
                                     if (options.Length > 8 && !double.TryParse(options[8], out multiple))
                                     {
                                         multiple = 0;
-                                        argFormatRight = true;
+                                        argFormatWrong = true;
                                     }
 
                                     // Each entry adds its goods to the list, so push and stopPush
@@ -1551,25 +1550,25 @@ public class Npc : Character
                                 }
                                 else
                                 {
-                                    argFormatRight = true;
+                                    argFormatWrong = true;
                                 }
                             }
                             else
                             {
-                                argFormatRight = true;
+                                argFormatWrong = true;
                             }
                         }
                         else
                         {
-                            argFormatRight = true;
+                            argFormatWrong = true;
                         }
                     }
                     else
                     {
-                        argFormatRight = true;
+                        argFormatWrong = true;
                     }
 
-                    if (argFormatRight)
+                    if (argFormatWrong)
                     {
                         Debug.LogWarning("AI添加行为语句错误!:" + am.Id + am.AddAction);
                     }
