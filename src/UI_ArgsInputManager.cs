@@ -113,11 +113,11 @@ public class UI_ArgsInputManager : MonoBehaviour
         float len = 0;
 
         int index = 0;
-        foreach (string len1 in paraList)
+        foreach (string typeName in paraList)
         {
             // An entry with no case below leaves trans null, and the width step afterwards then
             // throws.
-            ArgsInputType it = (ArgsInputType)System.Enum.Parse(typeof(ArgsInputType), len1);
+            ArgsInputType it = (ArgsInputType)System.Enum.Parse(typeof(ArgsInputType), typeName);
             RectTransform trans = null;
 
             switch (it)
