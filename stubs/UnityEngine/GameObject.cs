@@ -43,15 +43,15 @@ namespace UnityEngine
         // Creates the component object with its owner already set, so field initialisers may use it.
         internal Component createComponent(Type type)
         {
-            Component prev = null;
+            Component created = null;
             Component.s_owner = this;
-            try { prev = (Component)Activator.CreateInstance(type, true); }
+            try { created = (Component)Activator.CreateInstance(type, true); }
             catch (System.Reflection.TargetInvocationException e) { throw e.InnerException ?? e; }
             finally { Component.s_owner = null; }
-            prev.m_gameObject = this;
-            m_components.Add(prev);
-            StandIn.added(prev);
-            return prev;
+            created.m_gameObject = this;
+            m_components.Add(created);
+            StandIn.added(created);
+            return created;
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
