@@ -2258,8 +2258,8 @@ public class Player : Character {
     #region Goods
     public bool isMaking(string itemFormulaId) {
         if (actController.currentAct != null) {
-            GameItemMakeAction npa = actController.currentAct.checker as GameItemMakeAction;
-            if (npa != null && npa.formulaData.id == itemFormulaId) {
+            GameItemMakeAction makeAct = actController.currentAct.checker as GameItemMakeAction;
+            if (makeAct != null && makeAct.formulaData.id == itemFormulaId) {
                 return true;
             }
         }
@@ -2268,8 +2268,8 @@ public class Player : Character {
 
     public bool isMakingClass(string itemMakeClass) {
         if (actController.currentAct != null) {
-            GameItemMakeAction npa = actController.currentAct.checker as GameItemMakeAction;
-            if (npa != null && npa.formulaData.className == itemMakeClass) {
+            GameItemMakeAction makeAct = actController.currentAct.checker as GameItemMakeAction;
+            if (makeAct != null && makeAct.formulaData.className == itemMakeClass) {
                 return true;
             }
         }
