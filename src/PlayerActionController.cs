@@ -486,12 +486,12 @@ public class PlayerActionController : ActionController
         
         for (int i = 0; i < m_character.goodsPack.itemList.Count; i++)
         {
-            var pigItem = m_character.goodsPack.itemList[i];
-            if (ig != pigItem && pigItem.durability > 0 && pigItem.itemId == ig.itemId && pigItem.complete == ig.complete)
+            var packItem = m_character.goodsPack.itemList[i];
+            if (ig != packItem && packItem.durability > 0 && packItem.itemId == ig.itemId && packItem.complete == ig.complete)
             {
                 // The recursive call passes the positive deficit: durability 3 with cost 5 leaves
                 // -2, which costs 2 from the next item.
-                return _tryConsumeItem(pigItem, -subDurability, out newItem,true);
+                return _tryConsumeItem(packItem, -subDurability, out newItem,true);
             }
         } 
         // Returns 2 when no other pack item has the same itemId and complete flag and durability
