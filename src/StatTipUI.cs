@@ -77,20 +77,20 @@ public class StatTipUI : MonoBehaviour
         statusStatValue = (int)(statValue - pureStatValue - skillStatValue);
         if (statusStatValue >= 0)
         {
-            double Tmp = 1;
+            double scale = 1;
             // When the capped base-plus-buffer exceeds max, all shares are scaled down, e.g.
             // (40+10)*1.2=60 with max 48 gives a factor of 0.8.
             if ((pureStatValue + bufferStatVlaue) * bufferRatio > max)
             {
-                Tmp = max / ((pureStatValue + bufferStatVlaue) * bufferRatio);
+                scale = max / ((pureStatValue + bufferStatVlaue) * bufferRatio);
             }
             double smallsumOfAttr = 0;
-            double BaseValue = System.Math.Round(pureStatValue / statValue*Tmp,3);
+            double BaseValue = System.Math.Round(pureStatValue / statValue*scale,3);
             indic.Add(PercentText("基础", BaseValue), BaseValue);
 
             foreach(KeyValuePair<string,double>skb in skillBound)
             {
-                double Value = System.Math.Round(skb.Value / statValue*Tmp,3);
+                double Value = System.Math.Round(skb.Value / statValue*scale,3);
                 // Shares of 3% or less are merged into a single "other" bar to keep the chart
                 // readable.
                 if (Value > 0.03)
@@ -105,7 +105,7 @@ public class StatTipUI : MonoBehaviour
 
             if (statusStatValue > 0)
             {
-                double SatusValue = System.Math.Round(statusStatValue / statValue*Tmp, 3);
+                double SatusValue = System.Math.Round(statusStatValue / statValue*scale, 3);
                 if (SatusValue > 0.03)
                 {
                         indic.Add(PercentText("状态增加", SatusValue), SatusValue);
