@@ -18,8 +18,7 @@ public class PlayerBuffController : BuffController, ILogicObject
 
     public IndexNode<ILogicObject> createIndexNode()
     {
-        var result = new IndexNode<ILogicObject>(titleName, this);
-        return result;
+        return new IndexNode<ILogicObject>(titleName, this);
     }
 
     #endregion //ILogicObject method
@@ -125,7 +124,7 @@ public class PlayerBuffController : BuffController, ILogicObject
                     NAME_FUNC_AddBuffRandom,
                     ValueArgs.Type._STRING_INT,
                     new List<ArgsInputType>{ArgsInputType.Buff, ArgsInputType.Ratio},
-                    (target, args, count, buf) => (target as PlayerBuffController).create(args.str, 1, (double)args.value/100),
+                    (target, args, count, buf) => (target as PlayerBuffController).create(args.str, 1, args.value/100),
                     "%[1]几率添加[0]Buff"
                 )
         },
