@@ -757,8 +757,7 @@ public class ItemGoods : Part, ICharacterUseable
             }
             else
             {
-                var tmpOptions = new List<ActionOption>() { new GameItemMakeAction(m_makeInfo).createActOption(this) };
-                return tmpOptions;
+                return new List<ActionOption>() { new GameItemMakeAction(m_makeInfo).createActOption(this) };
             }
         }
     }
