@@ -2355,10 +2355,8 @@ public class Player : Character {
     /// </summary>
     public override void onUsedGoodsActUpdate(Goods goods) {
         if (actController.currentAct != null) {
-            Goods g = goods;
-
             TBL_Action curAct = actController.currentAct.data;
-            if (!g.haveAction(curAct.ActionId.ToString())) {
+            if (!goods.haveAction(curAct.ActionId.ToString())) {
                 actController.stopAction(ActionController.ActionEndType.Compel, true);
             }
         } else {
