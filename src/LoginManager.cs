@@ -949,8 +949,7 @@ public class LoginManager : MonoBehaviour
     //事件数据
     void WantDeleteEvent(string EventId)
     {
-        string str = EventId.Split('.')[0];
-        m_DeleteEventId = str;
+        m_DeleteEventId = EventId.Split('.')[0];
         uiDeleteTips.SetActive(true);
     }
 
