@@ -322,7 +322,7 @@ public class PlayerActionController : ActionController
             int repairCount = (int)(m_updateTimer / actFrequency);
             for (int i = 0; i < repairCount; i++)
             {
-                _onAct(m_currentAct as Action);
+                _onAct(m_currentAct);
                 // _onAct can stop the action, so the remaining catch-up ticks are dropped.
                 if (m_currentAct == null)
                 {//可能会被_onAct改动
