@@ -923,41 +923,41 @@ public class Player : Character {
         // Bits 1/2, 4/8, 16/32 and 64/128 pair the negative and positive side of IE, SN, FT and
         // PJ. Only one side of a pair can count, because a value cannot be both below and above
         // zero.
-        if (Func.IsSomeValueInMask(MBTIMask, 1) && info.IE.value < 0) {
+        if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Introversion) && info.IE.value < 0) {
             totalMBTI += Mathf.Abs((float)info.IE.value);
             count++;
             totalMark += 100;
-        } else if (Func.IsSomeValueInMask(MBTIMask, 2) && info.IE.value > 0) {
+        } else if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Extroversion) && info.IE.value > 0) {
             totalMBTI += Mathf.Abs((float)info.IE.value);
             count++;
             totalMark += 100;
         }
 
-        if (Func.IsSomeValueInMask(MBTIMask, 4) && info.SN.value < 0) {
+        if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Perceiving) && info.SN.value < 0) {
             totalMBTI += Mathf.Abs((float)info.SN.value);
             count++;
             totalMark += 100;
-        } else if (Func.IsSomeValueInMask(MBTIMask, 8) && info.SN.value > 0) {
+        } else if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Intuitive) && info.SN.value > 0) {
             totalMBTI += Mathf.Abs((float)info.SN.value);
             count++;
             totalMark += 100;
         }
 
-        if (Func.IsSomeValueInMask(MBTIMask, 16) && info.FT.value < 0) {
+        if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Thinking) && info.FT.value < 0) {
             totalMBTI += Mathf.Abs((float)info.FT.value);
             count++;
             totalMark += 100;
-        } else if (Func.IsSomeValueInMask(MBTIMask, 32) && info.FT.value > 0) {
+        } else if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Feeling) && info.FT.value > 0) {
             totalMBTI += Mathf.Abs((float)info.FT.value);
             count++;
             totalMark += 100;
         }
 
-        if (Func.IsSomeValueInMask(MBTIMask, 64) && info.PJ.value < 0) {
+        if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Judging) && info.PJ.value < 0) {
             totalMBTI += Mathf.Abs((float)info.PJ.value);
             count++;
             totalMark += 100;
-        } else if (Func.IsSomeValueInMask(MBTIMask, 128) && info.PJ.value > 0) {
+        } else if (Func.IsSomeValueInMask(MBTIMask, (int)EnumCollection.MBTIConEum.Prospecting) && info.PJ.value > 0) {
             totalMBTI += Mathf.Abs((float)info.PJ.value);
             count++;
             totalMark += 100;
