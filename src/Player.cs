@@ -731,18 +731,18 @@ public class Player : Character {
     public override bool canAct(ActionOption ao) {
         int actionID = int.Parse(ao.actionId);
         if (ao.managerPart is Gateway) {
-            if (actionID == 1000000) {
+            if (actionID == (int)ActionId.LeaveScene) {
                 return false;
             } else {
-                return subInfo.sceneList.Contains(actionID - 1000000);
+                return subInfo.sceneList.Contains(actionID - GameScene.actIdFlag);
             }
         } else if (ao.ownerPart is Goods) {
             Goods gds = (Goods)(ao.ownerPart);
-            if (actionID == 4) {
+            if (actionID == (int)ActionId.Sleep) {
                 if (gds.speciaPlace.userId != cId) {
                     return false;
                 }
-            } else if (actionID == 2 || actionID == 3) {
+            } else if (actionID == (int)ActionId.Meal || actionID == (int)ActionId.WithKid) {
                 if (!gds.speciaPlace.unmanned && gds.speciaPlace.userPlace.user == null) {
                     return false;
                 }
