@@ -240,7 +240,7 @@ public class MainGame : StageManager
         TableDataManager<TBL_Action>.instance.load(DataPathManager.tbls + "Action.tbl", Language.Null);
         TBL_Action acd = new TBL_Action();
         acd.Name = "离开";
-        acd.ActionId = 1000000;
+        acd.ActionId = (int)ActionId.LeaveScene;
         acd.ClassId = acd.ActionId;
         TableDataManager<TBL_Action>.instance.getTbls(0)[acd.ActionId] = acd;
 
