@@ -2766,14 +2766,14 @@ public class Player : Character {
         CraftsAptitude.value = Func.RandomAptitude();
         GameAptitude.value = Func.RandomAptitude();
 
-        survivalAtt.value = 10000;
+        survivalAtt.value = MaxSurvival;
         hungerAtt.value = 500;
         hungerCostAtt.value = 1;
         sleepAtt.value = 1000;
         sleepCostAtt.value = 1;
         cleanAtt.value = 1000;
         cleanCostAtt.value = 0.2f;
-        happinessAtt.value = 10000;
+        happinessAtt.value = MaxHappiness;
         amusementAtt.value = 1000;
         amusementCostAtt.value = 1;
         amusementLockAtt.set(false);
