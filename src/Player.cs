@@ -817,7 +817,7 @@ public class Player : Character {
         }
     }
 
-    #region #023 对话反应
+    #region 对话反应
 
     /// <summary>
     /// Picks the first MBTI column that fully matches and tries only its text. If that text is
