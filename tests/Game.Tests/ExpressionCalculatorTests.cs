@@ -8,7 +8,7 @@ public class ExpressionCalculatorTests
     [Fact]
     public void FunctionArgumentExpressionReadsLogicVariable()
     {
-        string config = Path.Combine(Path.GetTempPath(), "p1_expr_attr_" + System.Guid.NewGuid().ToString("N") + ".dat");
+        string config = Path.Combine(Path.GetTempPath(), "expr_attr_" + System.Guid.NewGuid().ToString("N") + ".dat");
         File.WriteAllText(config, "[测试体质]\nType=Value\n[测试智慧]\nType=Value\n");
         Dictionary<string, AttributeObject> atts = AttributeObject.CreateByConfig(config);
         File.Delete(config);
