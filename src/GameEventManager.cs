@@ -136,6 +136,8 @@ public class GameEventManager : ILogicObject
         foreach (EventData ed in eds)
         {
             m_eventDataDict[ed.id] = ed;
+            // An empty season list means every season, so it counts as 4.
+            int seasonCount = ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count;
 
             switch (ed.checkType)
             {
@@ -180,7 +182,7 @@ public class GameEventManager : ILogicObject
                         // whole year. For example, weight 2 with unit 0 gives 1/8, and with 2
                         // listed seasons that becomes 1/8 * 4/2 = 0.25. The result is capped at
                         // 0.9.
-                        ed.probability *= 4.0 / (ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count);
+                        ed.probability *= 4.0 / seasonCount;
                         if (ed.probability > 0.9) ed.probability = 0.9;
                     }
 
@@ -217,7 +219,7 @@ public class GameEventManager : ILogicObject
                         // This spreads the daily rate over only the allowed hours and seasons. For
                         // example, weight 1 with unit 1 gives 1/24; with 4 seasons and time ranges
                         // totalling 360 minutes it becomes 1/24 * 96/(4*6) = 1/6.
-                        ed.probability *= (24.0 * 4 / ((ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count) * (targetIgnoreMinute / 60.0)));
+                        ed.probability *= (24.0 * 4 / (seasonCount * (targetIgnoreMinute / 60.0)));
                         if (ed.probability > 0.9) ed.probability = 0.9;
                     }
                     m_eventDataList_Hour.Add(ed);
@@ -254,7 +256,7 @@ public class GameEventManager : ILogicObject
                         // This is the same rescaling per minute. For example, weight 1 with unit 1
                         // gives 1/1440; with 4 seasons and 360 allowed minutes it becomes 1/1440 *
                         // 5760/1440 = 1/360. The result is capped at 0.9.
-                        ed.probability *= (24.0 * 60 * 4 / ((ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count) * targetIgnoreMinute));
+                        ed.probability *= (24.0 * 60 * 4 / (seasonCount * targetIgnoreMinute));
                         if (ed.probability > 0.9) ed.probability = 0.9;
                     }
                     m_eventDataList_Minute.Add(ed);
