@@ -6,6 +6,13 @@ using Xunit;
 
 public class NpcTests
 {
+    // Frames, one at a time and at most MOST of them, until DONE holds; whether it holds.
+    static bool until(Func<bool> done, int most)
+    {
+        for (int i = 0; i < most && !done(); i++) StandIn.frames(1);
+        return done();
+    }
+
     // NpcAi: NPC 1 is away (scene 1001, no action) until 08:00, then comes into the shop scene 1201 by its gateway,
     // walks to the trash bin, rummages in it (act 6, class 6) and says one of its SayWord lines on arrival.
     [Fact]
@@ -20,12 +27,11 @@ public class NpcTests
             Assert.True(world.gameTime.hour < 8);
             Assert.False(npc.gameObject.activeSelf);
 
-            Func<Func<bool>, bool> until = done => { for (int i = 0; i < 6000 && !done(); i++) StandIn.frames(1); return done(); };
-            Assert.True(until(() => npc.gameObject.activeSelf));
+            Assert.True(until(() => npc.gameObject.activeSelf, 6000));
             Assert.Equal(8, world.gameTime.hour);
             Assert.Equal(world.sceneManager.currentScene.gateway.transform.position.x, npc.transform.position.x, 0.5);
 
-            Assert.True(until(() => npc.actController.currentAct != null));
+            Assert.True(until(() => npc.actController.currentAct != null, 6000));
             Goods bin = (Goods)npc.actController.currentAct.managerPart;
             Assert.Equal("TrashBin", bin.name);
             Assert.Equal("翻垃圾桶", npc.actController.currentAct.data.Name);
@@ -50,7 +56,7 @@ public class NpcTests
             Goods[] goods = world.sceneManager.currentScene.GetComponentsInChildren<Goods>();
             MainScene.tap(goods.Single(g => g.name == "TrashBin"), 300);
 
-            for (int i = 0; i < 8000 && keeper.actController.currentAct == null; i++) StandIn.frames(1);
+            until(() => keeper.actController.currentAct != null, 8000);
             Assert.Equal("看店", keeper.actController.currentAct.data.Name);
             Assert.Equal(9, world.gameTime.hour);
             Assert.Equal("开门啦", keeper.uiSpeakText.text);
@@ -58,7 +64,7 @@ public class NpcTests
             Player player = world.player;
             Assert.True(player.getDistance(keeper) > world.system.characterTalkDist);
             MainScene.tap(goods.Single(g => g.name == "ShopCounter"), 0);
-            for (int i = 0; i < 150 && keeper.uiSpeakText.text == "开门啦"; i++) StandIn.frames(1);
+            until(() => keeper.uiSpeakText.text != "开门啦", 150);
             Assert.Equal("小朋友,想买点什么?", keeper.uiSpeakText.text);
             Assert.True(keeper.uiSpeakFrame.gameObject.activeSelf);
             Assert.True(player.getDistance(keeper) <= world.system.characterTalkDist);
