@@ -283,13 +283,12 @@ public class CharacterObjective
     private void _timeOver()
     {
         List<string> descList = new List<string>();
-        // Unlike completion, listeners are told before the fail effects run, so the list they get
-        // is still empty at that moment.
+        // As on completion, the fail effects run before listeners are told, so descList is filled.
+        _doFunctions(m_currentObjective.uncompleteEffects, ref descList);
         if (onUncompleteEvent != null)
         {
             onUncompleteEvent(m_currentObjective, descList);
         }
-        _doFunctions(m_currentObjective.uncompleteEffects, ref descList);
 
         if (onUpdateEvent != null)
         {

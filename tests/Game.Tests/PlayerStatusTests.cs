@@ -60,6 +60,35 @@ public class PlayerStatusTests
         }
     }
 
+    // An objective whose one-minute time limit runs out fails: its fail effect (金钱 +10) is paid and shown among the
+    // failure tips, and the flag says failed.
+    [Fact]
+    public void TimedObjectiveFailsWithItsEffects()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            Player player = GameWorldManager.instance.player;
+            var step = new ObjectiveData.Objective { name = "限时", timeType = ObjectiveData.TimeType.TimeLength, timeLength = 1 };
+            var effect = GameLogic.LogicManager.buildFunctionEntry("金钱", AttributeValue.NAME_FUNC_AddValue, "10");
+            effect.buildDynamicDatas();
+            effect.desc = "金钱+10";
+            step.uncompleteEffects.Add(effect);
+            var data = new ObjectiveData { id = "timed" };
+            data.objectiveDict[step.name] = step;
+            GameObjectiveFactory.instance.dataDict[data.id] = data;
+
+            double money = player.money;
+            MainScene.command("obj timed");
+            for (int i = 0; i < 600 && !player.flagData.objectiveFlag.ContainsValue(-1); i++)
+                StandIn.frame();
+            Assert.Equal(-1, player.flagData.objectiveFlag["timed"]);
+            Assert.Equal(money + 10, player.money);
+            Assert.Contains(player.canvas.GetComponentsInChildren<Text>(true), t => t.text == "金钱+10");
+            Assert.Empty(StandIn.exceptions);
+        }
+    }
+
     // Age 12 ends the game (not as a death), also while a season's time aside is up: back at the title, the end
     // aside plays its curtain out and leaves game time running again (GameWorldManager.gameAsideCount back at 0),
     // and quitting at the title saves nothing.
