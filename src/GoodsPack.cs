@@ -53,8 +53,8 @@ public class GoodsPack : ILogicObject
     /// </summary>
     public static Dictionary<string, ConditionData> _condDict = new Dictionary<string, ConditionData>
     {
-        { NAME_COND_SpaceNumGreaterEqual, new ConditionData(NAME_COND_SpaceNumGreaterEqual, ValueArgs.Type.Int, new List<ArgsInputType>{ArgsInputType.Int}, (target, args)=>{return (target as GoodsPack).weightRate >= args.value;})},
-        { NAME_COND_SpaceNumLessEqual, new ConditionData(NAME_COND_SpaceNumLessEqual, ValueArgs.Type.Int, new List<ArgsInputType>{ArgsInputType.Int}, (target, args)=>{return (target as GoodsPack).weightRate <= args.value;})},
+        { NAME_COND_SpaceNumGreaterEqual, new ConditionData(NAME_COND_SpaceNumGreaterEqual, ValueArgs.Type.Int, new List<ArgsInputType>{ArgsInputType.Int}, (target, args)=>{return (target as GoodsPack).weightRate * 100 >= args.value;})},
+        { NAME_COND_SpaceNumLessEqual, new ConditionData(NAME_COND_SpaceNumLessEqual, ValueArgs.Type.Int, new List<ArgsInputType>{ArgsInputType.Int}, (target, args)=>{return (target as GoodsPack).weightRate * 100 <= args.value;})},
 
         {NAME_COND_ItemNumRange,new ConditionData(NAME_COND_ItemNumRange, ValueArgs.Type.ShowStr, new List<ArgsInputType>{ArgsInputType.Item,ArgsInputType.UIntRange}, (target, args)=>{
             // Counts every stack with this id, complete or not, so an item with durability 300 in
@@ -235,7 +235,7 @@ public class GoodsPack : ILogicObject
     public double weightRate
     {
         // Example: m_weight 30 with weightLimit 120 gives 0.25. The SpaceNum conditions compare
-        // this ratio with an int argument.
+        // it as a percent (25) with their int argument.
         get{ return weightLimit==0 ? 0 : m_weight / weightLimit;}
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GameLogic;
 using Xunit;
@@ -25,5 +26,26 @@ public class LogicEntryTests
         Assert.True(func.operate());
         Assert.Equal(30, att.value);
         Assert.True(cond.check());
+    }
+
+    // The pack's load-ratio conditions read their whole-number argument as a percent, as the item tip shows the load:
+    // 面包 and 橘子 (0.5) in a pack that carries 1 load it to 50%.
+    [Fact]
+    public void PackLoadRatioConditionsReadPercent()
+    {
+        using (new MainScene())
+        {
+            MainScene.newGame();
+            MainScene.command("item 面包 1");
+            MainScene.command("item 橘子 1");
+            GameWorldManager.instance.player.goodsPack.weightLimit = 1;
+            var paths = new List<string> { "主角", "道具" };
+            ConditionEntry atLeast = LogicManager.buildConditionEntry(paths, GoodsPack.NAME_COND_SpaceNumGreaterEqual, "40");
+            ConditionEntry atMost = LogicManager.buildConditionEntry(paths, GoodsPack.NAME_COND_SpaceNumLessEqual, "40");
+            atLeast.buildDynamicDatas();
+            atMost.buildDynamicDatas();
+            Assert.True(atLeast.check());
+            Assert.False(atMost.check());
+        }
     }
 }
