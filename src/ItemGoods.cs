@@ -424,6 +424,7 @@ public class ItemGoods : Part, ICharacterUseable
         m_durability = clone.m_durability;
         m_lifeTime = clone.m_lifeTime;
         m_complete = clone.m_complete;
+        m_isMade = clone.m_isMade;
         m_level = clone.m_level;
         m_state = clone.m_state;
         foreach (var featurePair in clone.m_featureDict)
