@@ -51,17 +51,16 @@ public class LayoutImage : MonoBehaviour {
                 {
                     space = 0;
                 }
-                // Space is added to this child's y but is not accumulated into heightNow, so
-                // column gaps do not build up from child to child.
-                obj.transform.localPosition = new Vector3( Left, heightNow + space, 0);
+                // As in a row, the gap goes the way the column grows and is carried into heightNow.
+                obj.transform.localPosition = new Vector3( Left, NormalOrder ? heightNow - space : heightNow + space, 0);
                 
                  if (NormalOrder)
                 {
                      // Vertical stacking moves downward because UI local y grows upward.
-                     heightNow -= obj.GetComponent<RectTransform>().rect.size.y;
+                     heightNow -= obj.GetComponent<RectTransform>().rect.size.y + space;
                 }else
                 {
-                    heightNow += obj.GetComponent<RectTransform>().rect.size.y ; 
+                    heightNow += obj.GetComponent<RectTransform>().rect.size.y + space; 
                 }
             }
         }
