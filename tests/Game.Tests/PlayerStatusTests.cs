@@ -80,8 +80,7 @@ public class PlayerStatusTests
 
             double money = player.money;
             MainScene.command("obj timed");
-            for (int i = 0; i < 600 && !player.flagData.objectiveFlag.ContainsValue(-1); i++)
-                StandIn.frame();
+            MainScene.waitFor(() => player.flagData.objectiveFlag["timed"] == -1);
             Assert.Equal(-1, player.flagData.objectiveFlag["timed"]);
             Assert.Equal(money + 10, player.money);
             Assert.Contains(player.canvas.GetComponentsInChildren<Text>(true), t => t.text == "金钱+10");
